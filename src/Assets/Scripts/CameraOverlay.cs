@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CameraOverlay : MonoBehaviour
+{
+    public Shader m_replacementShader;
+
+    void Start()
+    {
+        GetComponent<Camera>().SetReplacementShader(m_replacementShader, "alwaysVisible");
+    }
+}

@@ -1,0 +1,7 @@
+public class SouvenirState{
+
+	public bool m_found;
+	public bool m_solved;
+
+	public SouvenirState(){ }
+}

@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class LoadLevelTrigger : Trigger
+{
+	public string m_levelName = string.Empty;
+	
+	public int m_spawnIndex;
+	public MessageType m_message;
+	
+	public Message m_loadMessage;
+	
+	// Use this for initialization
+	void Start ()
+	{
+		setupTrigger ();
+	
+		registerForMessage( m_message, new MessageCallback(
+			delegate()
+			{
+				SceneManager.load( m_levelName, m_spawnIndex );
+			}));
+		m_loadMessage.register(new MessageCallback(
+			delegate()
+			{
+				SceneManager.load( m_levelName, m_spawnIndex );
+			}));
+	}
+	
+	void OnDestroy()
+	{
+		unregisterForMessage(m_message, new MessageCallback(
+			delegate()
+			{
+				SceneManager.load( m_levelName, m_spawnIndex );
+			}));
+		m_loadMessage.unregister();
+	}
+}
