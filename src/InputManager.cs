@@ -147,12 +147,18 @@ public class InputManager
 	}
 
 	/// Create a keyboard key command (primary key) and an axis based command (secondary key) on a joystick.
-	public void createCommand(string commandName, KeyCode keyCode, string axeName, int direction, bool registerKeyPress)
+	public void createCommand(string commandName, KeyCode keyCode, string axeName, int direction, bool registerKeyPress = true)
 	{
 		if (!m_commands.ContainsKey(commandName))
 		{
 			m_commands.Add(commandName, new KeyState(keyCode, axeName, direction, registerKeyPress));
 		}
+	}
+
+	/// Set the default dead zone of the command's axis, its secondary key.
+	public void setDefaultDeadZone(string commandName, float deadZone)
+	{
+		setDefaultDeadZone_2(commandName, deadZone);
 	}
 
 	public void setDefaultDeadZone_1(string commandName, float deadZone)

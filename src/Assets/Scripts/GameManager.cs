@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 
-using SimpleJSON;
 
 public class GameManager : MonoBehaviour
 {
@@ -479,7 +478,7 @@ public class GameManager : MonoBehaviour
 
     void OnApplicationQuit()
     {
-        LogManager.getInstance().log("log.txt", "-- Game ended > Session duration : " + string.Format("{0:HH:mm:ss}", DateTime.Now - m_startTime) + ".");
+        LogManager.getInstance().log("log.txt", "-- Game ended > Session duration : " + string.Format("{0:hh\\:mm\\:ss}", DateTime.Now - m_startTime) + ".");
         LogManager.getInstance().closeAll();
 
         save("autosave.sav");

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public delegate void MessageCallback();
 
 public enum MessageType {
 	triggerEnter 				= 0,
