@@ -75,15 +75,16 @@ public static class Program
 			case "wait":
 				Host.RunFrames(int.Parse(argument));
 				break;
+			// A click is taken in the next frame; one frame more and the screen shows what it did.
 			case "click":
 				Host.Click(argument);
-				Host.RunFrames(1);
+				Host.RunFrames(2);
 				break;
 			case "doubleclick":
 				Host.Click(argument);
 				Host.RunFrames(1);
 				Host.Click(argument);
-				Host.RunFrames(1);
+				Host.RunFrames(2);
 				break;
 			case "type":
 				Host.Type(argument);
@@ -130,7 +131,8 @@ public static class Program
 	{
 		TicTacManager ticTac = TicTacManager.getInstance();
 		Vector3 position = ticTac.transform.position;
-		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  TicTac: {0} / {1} at ({2:0.00}, {3:0.00}), deaths {4}, time {5:0.00}s",
-			ticTac.getState(), ticTac.getSubState(), position.x, position.y, ticTac.getDeathCount(), Time.time));
+		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  TicTac: {0} / {1} at ({2:0.00}, {3:0.00}), deaths {4}, waves {5}, rocks {6}, time {7:0.00}s",
+			ticTac.getState(), ticTac.getSubState(), position.x, position.y, ticTac.getDeathCount(),
+			Host.FindAll<SoundWave>().Count, Host.FindAll<Rock>().Count, Time.time));
 	}
 }

@@ -157,8 +157,10 @@ public static class Scenes
 
 	public static GameObject RockPrefab()
 	{
+		// Rocks are not ground to TicTac's raycasts.
 		GameObject prefab = Host.Prefab("Rock");
 		prefab.tag = "rocks";
+		prefab.layer = 2;
 		prefab.AddComponent<Renderer>();
 		prefab.AddComponent<SphereCollider>().radius = 0.05f;
 		prefab.AddComponent<Rigidbody>();
@@ -174,7 +176,7 @@ public static class Scenes
 	{
 		GameObject root = LevelRoot(Level, new Vector3(0f, 0.46f, 0f));
 		Solid("Floor", root, new Vector3(-5f, -0.5f, 0f), new Vector3(30f, 1f, 1f));
-		Solid("PitFloor", root, new Vector3(25f, -8.5f, 0f), new Vector3(20f, 1f, 1f));
+		Solid("PitFloor", root, new Vector3(25f, -8.5f, 0f), new Vector3(30f, 1f, 1f));
 		Solid("LeftWall", root, new Vector3(-20.5f, 5f, 0f), new Vector3(1f, 12f, 1f));
 		root.SetActive(true);
 	}

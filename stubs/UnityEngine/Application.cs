@@ -314,6 +314,7 @@ namespace UnityEngine
 	}
 
 	// Posts its form over HTTP for real; the standard http_proxy setting points the request at a proxy.
+	// The first check after the request waits for the answer, so that runs repeat frame by frame.
 	public class WWW
 	{
 		private Task<HttpResponseMessage> m_request;
@@ -344,10 +345,11 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!m_done && m_request.IsCompleted)
+				if (!m_done)
 				{
 					try
 					{
+						m_request.Wait();
 						HttpResponseMessage response = m_request.Result;
 						m_text = response.Content.ReadAsStringAsync().Result;
 						if (!response.IsSuccessStatusCode)

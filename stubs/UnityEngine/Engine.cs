@@ -324,6 +324,7 @@ namespace UnityEngine
 			GameObject clone = new GameObject(original.name, false);
 			clone.m_activeSelf = original.m_activeSelf;
 			clone.tag = original.tag;
+			clone.layer = original.layer;
 			clone.transform.localPosition = original.transform.localPosition;
 			clone.transform.localScale = original.transform.localScale;
 			clones[original] = clone;

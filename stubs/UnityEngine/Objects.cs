@@ -57,6 +57,9 @@ namespace UnityEngine
 
 		public Transform transform { get { return m_transform; } }
 		public string tag { get { return m_tag; } set { m_tag = value; } }
+
+		// Host side: the object's layer; raycasts do not see the "Ignore Raycast" layer (2), as in the engine.
+		public int layer;
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }

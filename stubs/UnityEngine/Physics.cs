@@ -176,6 +176,7 @@ namespace UnityEngine
 	public static class Physics
 	{
 		private const float ms_epsilon = 1e-4f;
+		private const int ms_ignoreRaycastLayer = 2;
 		private static readonly Vector3 ms_gravity = new Vector3(0f, -9.81f, 0f);
 		private static HashSet<KeyValuePair<Collider, Collider>> ms_contacts = new HashSet<KeyValuePair<Collider, Collider>>();
 		private static HashSet<KeyValuePair<Collider, Collider>> ms_triggers = new HashSet<KeyValuePair<Collider, Collider>>();
@@ -200,13 +201,18 @@ namespace UnityEngine
 			return Raycast(new Ray(origin, direction), out hit, maxDistance);
 		}
 
-		// The nearest solid collider along the ray; colliders that hold the origin are not seen, as in the engine.
+		// The nearest solid collider along the ray; colliders that hold the origin, or on the "Ignore Raycast"
+		// layer, are not seen, as in the engine.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
 			float nearest = float.PositiveInfinity;
 			foreach (Collider collider in solids())
 			{
+				if (collider.gameObject.layer == ms_ignoreRaycastLayer)
+				{
+					continue;
+				}
 				Vector3 normal;
 				float distance = rayDistance(ray, collider, out normal);
 				if (distance <= maxDistance && distance < nearest)

@@ -35,7 +35,7 @@ public abstract class GameTest : IDisposable
 	}
 
 	// The game's singletons and scene bookkeeping live in static fields.
-	private static void ResetGameStatics()
+	protected static void ResetGameStatics()
 	{
 		MessageSender.clear();
 		SceneManager.ms_scenesStatus.Clear();
@@ -86,11 +86,13 @@ public abstract class GameTest : IDisposable
 		Host.RunFrames(1);
 	}
 
+	// Clicks a control on screen, then runs a frame more so that the screen shows what the click did.
 	protected static void Click(string text)
 	{
 		Host.Click(text);
 		Host.RunFrames(1);
 		Assert.Empty(Host.TakeMissed());
+		Host.RunFrames(1);
 	}
 
 	protected static string Line(string key)
