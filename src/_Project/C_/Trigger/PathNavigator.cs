@@ -151,7 +151,7 @@ public class PathNavigator : MessageSender
     void Update()
     {
         m_autoStartAge += Time.deltaTime;
-        if (m_autoStartDelay != 0 && m_autoStartAge >= m_autoStartDelay)
+        if (m_autoStartDelay != 0 && m_autoStartAge >= m_autoStartDelay && m_autoStartAge - Time.deltaTime < m_autoStartDelay)
         {
             m_started = true;
         }
