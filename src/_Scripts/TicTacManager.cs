@@ -438,6 +438,7 @@ public class TicTacManager : MonoBehaviour
 			}
 			case TicTacStates.onGround:
 			{
+				m_idleAge += Time.deltaTime;
 				updateGroundStates();
 				break;
 			}
@@ -633,7 +634,6 @@ public class TicTacManager : MonoBehaviour
 				{
 					m_idleAge = 0.0f;
 				}
-				m_idleAge += Time.deltaTime;
 
 				// Start running if still or in opposite direction
 				Vector2 speed = m_movementComponent.getCurrentSpeed();
