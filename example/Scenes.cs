@@ -79,7 +79,8 @@ public static class Scenes
 		CharacterController controller = ticTac.AddComponent<CharacterController>();
 		controller.height = 0.9f;
 		controller.radius = 0.2f;
-		ticTac.AddComponent<VolumeBounds>().m_bounds = new Bounds(Vector3.zero, new Vector3(0.4f, 0.9f, 1f));
+		// His volume stays within the controller, so that it does not touch what he stands on.
+		ticTac.AddComponent<VolumeBounds>().m_bounds = new Bounds(Vector3.zero, new Vector3(0.4f, 0.85f, 1f));
 		ticTac.AddComponent<TicTacManager>();
 		ticTac.AddComponent<TicTacMovements>();
 		ticTac.AddComponent<TicTacAnimation>();

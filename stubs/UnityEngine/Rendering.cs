@@ -35,7 +35,7 @@ namespace UnityEngine
 	{
 		internal Renderer m_owner;
 		private Dictionary<string, float> m_floats = new Dictionary<string, float>();
-		private Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
+		// Colours and vectors are the same four-component properties.
 		private Dictionary<string, Vector4> m_vectors = new Dictionary<string, Vector4>();
 		private Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 		private Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
@@ -47,7 +47,6 @@ namespace UnityEngine
 		{
 			name = source.name;
 			m_floats = new Dictionary<string, float>(source.m_floats);
-			m_colors = new Dictionary<string, Color>(source.m_colors);
 			m_vectors = new Dictionary<string, Vector4>(source.m_vectors);
 			m_textures = new Dictionary<string, Texture>(source.m_textures);
 			m_offsets = new Dictionary<string, Vector2>(source.m_offsets);
@@ -55,7 +54,7 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
-		public void SetColor(string propertyName, Color color) { m_colors[propertyName] = color; }
+		public void SetColor(string propertyName, Color color) { m_vectors[propertyName] = color; }
 		public void SetVector(string propertyName, Vector4 vector) { m_vectors[propertyName] = vector; }
 		public void SetTexture(string propertyName, Texture texture) { m_textures[propertyName] = texture; }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { m_offsets[propertyName] = offset; }
@@ -64,7 +63,7 @@ namespace UnityEngine
 		public float GetFloat(string propertyName) { float value; return m_floats.TryGetValue(propertyName, out value) ? value : 0f; }
 
 		// Host side readers.
-		public Color GetColor(string propertyName) { Color value; return m_colors.TryGetValue(propertyName, out value) ? value : new Color(0f, 0f, 0f, 0f); }
+		public Color GetColor(string propertyName) { Vector4 v = GetVector(propertyName); return new Color(v.x, v.y, v.z, v.w); }
 		public Vector4 GetVector(string propertyName) { Vector4 value; return m_vectors.TryGetValue(propertyName, out value) ? value : new Vector4(0f, 0f, 0f, 0f); }
 		public Texture GetTexture(string propertyName) { Texture value; return m_textures.TryGetValue(propertyName, out value) ? value : null; }
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 value; return m_offsets.TryGetValue(propertyName, out value) ? value : Vector2.zero; }

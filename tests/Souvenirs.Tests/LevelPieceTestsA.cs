@@ -249,9 +249,6 @@ public class LevelPieceTestsA : GameTest
 	public void RocksThrownAtAGrowingWallMakePlatformsTicTacCanStandOn()
 	{
 		BootGame();
-		// The example gives TicTac a volume as tall as his controller, which here rests right on what it stands
-		// on (the engine's keeps its skin width off it): standing on a platform, it would touch it and turn it off.
-		TicTac.GetComponent<VolumeBounds>().m_bounds = new Bounds(Vector3.zero, new Vector3(0.4f, 0.88f, 1f));
 		GameObject wallObject = TriggerBox("GrowingWall", new Vector3(6f, 2f, 0f), Vector3.one);
 		wallObject.transform.localScale = new Vector3(1f, 4f, 1f);
 		GameObject prefab = Host.Prefab("Plateform");
