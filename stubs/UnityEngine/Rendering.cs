@@ -111,7 +111,15 @@ namespace UnityEngine
 		private int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		private int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 
-		public void SetReplacementShader(Shader shader, string replacementTag) { }
+		public void SetReplacementShader(Shader shader, string replacementTag)
+		{
+			this.replacementShader = shader;
+			this.replacementTag = replacementTag;
+		}
+
+		// Host side readers: the replacement shader and tag the camera renders with (none drawn here).
+		public Shader replacementShader { get; private set; }
+		public string replacementTag { get; private set; }
 
 		// Orthographic projection: the camera sees orthographicSize above and below its centre.
 		public Vector3 WorldToScreenPoint(Vector3 position)
