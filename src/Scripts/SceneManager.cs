@@ -119,7 +119,6 @@ public class SceneManager : MessageSender {
 				TicTacManager.getInstance().teleportTo(m_spawns[ms_spawnIndex].m_warp.transform.position);
 				CameraManager.getInstance().teleportTo(m_spawns[ms_spawnIndex].m_warp.transform.position);
 				m_spawns[ms_spawnIndex].m_warp.GetComponent<Warp>().prepareExit();
-				m_sendSpawnMessage = true;
 			}
 		}
 		else {

@@ -1,9 +1,19 @@
 using UnityEngine;
 
-public class Warp : MonoBehaviour {
+public class Warp : MessageSender {
 
-	// Tic Tac and the camera stand on the warp: it lets Tic Tac out at once (there is no exit to play here);
-	// the scene manager announces the spawn on the next frame, as for any spawn
+	private bool	m_exitPrepared;
+
+	// Tic Tac and the camera stand on the warp: let Tic Tac out on the next frame, as a spawn does,
+	// to the warp's listeners and the global ones
 	public void prepareExit() {
+		m_exitPrepared = true;
+	}
+
+	private void Update () {
+		if (m_exitPrepared == true) {
+			sendMessage(MessageType.sceneSpawn);
+			m_exitPrepared = false;
+		}
 	}
 }

@@ -127,6 +127,11 @@ public class StreamingTests : GameTest
 			SceneManager level = Room("warp_level", new Vector3(30f, 0f, 0f), new Vector3(0f, 0.46f, 0f), new Vector3(32f, 0.46f, 0f));
 			level.m_spawns[1].m_warp = Scenes.Child("Warp", level.gameObject, new Vector3(36f, 0.46f, 0f));
 			level.m_spawns[1].m_warp.AddComponent<Warp>();
+			// the level's spawn timer also listens to the warp, which lets TicTac out
+			Message warpExit = new Message();
+			warpExit.m_sender = level.m_spawns[1].m_warp;
+			warpExit.m_message = MessageType.sceneSpawn;
+			level.GetComponentInChildren<Timer>().m_activateMessages.Add(warpExit);
 			level.gameObject.SetActive(true);
 		});
 		BootGame();
