@@ -306,8 +306,6 @@ public class PlayTestsB : GameTest
 	public void AFallFromTooHighKillsAndTicTacRespawnsAsleepAtTheSpawnWithUnsavedFragmentsBack()
 	{
 		BootGame();
-		// the gap between the floor's end (x = 10) and the pit floor gets a bottom too, 8 below the floor
-		Piece("GapFloor", new Vector3(12.5f, -8.5f, 0f)).AddComponent<BoxCollider>().size = new Vector3(5f, 1f, 1f);
 		GameObject saved = TriggerBox("SavedFragment", new Vector3(3f, 0.5f, 0f), new Vector3(0.3f, 0.3f, 1f));
 		saved.AddComponent<Collectible>().m_ID = 1;
 		GameObject lost = TriggerBox("LostFragment", new Vector3(8f, 0.5f, 0f), new Vector3(0.3f, 0.3f, 1f));
