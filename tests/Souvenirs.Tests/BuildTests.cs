@@ -27,10 +27,7 @@ public class BuildTests : GameTest
 	public void ATipShowsWhenTicTacEntersAndHidesOnceHeDidIt()
 	{
 		BootGame();
-		Tip tip = Pieces.Tip("right");
-		TipTrigger tipTrigger = TriggerBox("TipTrigger", new Vector3(3f, 0.5f, 0f), new Vector3(1f, 2f, 1f)).AddComponent<TipTrigger>();
-		tipTrigger.m_tip = tip;
-		tipTrigger.m_gotItMessage = MessageType.gotItLeftRight;
+		Tip tip = Pieces.Tip("right", MessageType.gotItLeftRight, new Vector3(3f, 0.5f, 0f));
 		Host.RunFrames(2);
 		Assert.False(tip.m_bubble.activeSelf);
 		Assert.False(TipTrigger.needGotItMessages());

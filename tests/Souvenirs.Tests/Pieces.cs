@@ -3,8 +3,22 @@ using UnityEngine;
 // Level pieces the tests place in a running game, built as a level would hold them.
 public static class Pieces
 {
+	// A control tip for a command, shown by a tip trigger of one unit at the position until the gotIt message.
+	public static Tip Tip(string command, MessageType gotItMessage, Vector3 position)
+	{
+		GameObject triggerObject = new GameObject("TipTrigger");
+		triggerObject.transform.position = position;
+		BoxCollider box = triggerObject.AddComponent<BoxCollider>();
+		box.size = new Vector3(1f, 2f, 1f);
+		box.isTrigger = true;
+		TipTrigger tipTrigger = triggerObject.AddComponent<TipTrigger>();
+		tipTrigger.m_tip = Tip(command);
+		tipTrigger.m_gotItMessage = gotItMessage;
+		return tipTrigger.m_tip;
+	}
+
 	// A control tip for the given commands, with its bubble parts and a blank key texture.
-	public static Tip Tip(params string[] commands)
+	private static Tip Tip(params string[] commands)
 	{
 		GameObject tipObject = new GameObject("Tip");
 		Tip tip = tipObject.AddComponent<Tip>();

@@ -405,10 +405,7 @@ public class PlayTestsB : GameTest
 	public void DraggingTheViewPansWithinItsLimitsUntilRecentred()
 	{
 		BootGame();
-		Tip tip = Pieces.Tip("moveView");
-		TipTrigger tipTrigger = TriggerBox("TipTrigger", new Vector3(0f, 0.5f, 0f), new Vector3(1f, 2f, 1f)).AddComponent<TipTrigger>();
-		tipTrigger.m_tip = tip;
-		tipTrigger.m_gotItMessage = MessageType.gotItMoveCamera;
+		Tip tip = Pieces.Tip("moveView", MessageType.gotItMoveCamera, new Vector3(0f, 0.5f, 0f));
 		Host.RunFrames(300);
 		Assert.True(tip.m_bubble.activeSelf);
 
