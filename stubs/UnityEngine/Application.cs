@@ -256,8 +256,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		internal static int ms_width = 1280;
-		internal static int ms_height = 720;
+		private static int ms_width = 1280;
+		private static int ms_height = 720;
 		private static Resolution[] ms_resolutions = new Resolution[] { new Resolution(1024, 768), new Resolution(1280, 720), new Resolution(1920, 1080) };
 
 		public static int width { get { return ms_width; } }
@@ -272,6 +272,14 @@ namespace UnityEngine
 			ms_width = width;
 			ms_height = height;
 			fullScreen = fullscreen;
+		}
+
+		internal static void reset()
+		{
+			SetResolution(1280, 720, false);
+			showCursor = false;
+			QualitySettings.vSyncCount = 0;
+			AudioListener.volume = 1f;
 		}
 	}
 

@@ -75,6 +75,7 @@ namespace UnityEngine
 			GUI.reset();
 			Physics.reset();
 			Application.reset();
+			Screen.reset();
 			Random.ms_random = new System.Random(0);
 			ms_missed.Clear();
 			ms_exceptions.Clear();
