@@ -322,9 +322,10 @@ namespace UnityEngine
 	}
 
 	// Posts its form over HTTP for real; the standard http_proxy setting points the request at a proxy.
-	// The first check after the request waits for the answer, so that runs repeat frame by frame.
+	// The answer is waited for from the second frame after the request on, so that runs repeat frame by frame.
 	public class WWW
 	{
+		private int m_answerFrame = Engine.ms_frameCount + 2;
 		private Task<HttpResponseMessage> m_request;
 		private string m_text = string.Empty;
 		private string m_error;
@@ -353,7 +354,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!m_done)
+				if (!m_done && Engine.ms_frameCount >= m_answerFrame)
 				{
 					try
 					{

@@ -13,6 +13,7 @@ namespace UnityEngine
 		internal static List<GameObject> ms_gameObjects = new List<GameObject>();
 		internal static List<Component> ms_components = new List<Component>();
 		internal static bool ms_quit;
+		internal static int ms_frameCount;
 		private static List<Object> ms_toDestroy = new List<Object>();
 		private static List<CoroutineState> ms_coroutines = new List<CoroutineState>();
 		private static float ms_fixedTimeAccumulator;
@@ -166,6 +167,7 @@ namespace UnityEngine
 			{
 				return;
 			}
+			ms_frameCount++;
 			Input.beginFrame();
 			Time.advance(ms_frameDuration);
 			Application.runPendingLoads();

@@ -51,8 +51,7 @@ public class FeedbackTests : GameTest
 		Assert.True(OnScreen(Line("commentDefaultText")));
 		Host.Type(text);
 		Host.RunFrames(1);
-		Host.Click(Line("send"));
-		Host.RunFrames(1);
+		Click(Line("send"));
 	}
 
 	[Fact]
