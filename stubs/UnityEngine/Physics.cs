@@ -310,13 +310,13 @@ namespace UnityEngine
 			SphereCollider sphere = other as SphereCollider;
 			if (sphere != null)
 			{
-				if (boxSphereOverlap(box, sphere, 0f))
+				if (boxSphereOverlap(box, sphere))
 				{
 					return float.PositiveInfinity;
 				}
 				Vector3 step = Vector3.zero;
 				step[axis] = sign * distance;
-				if (!boxSphereOverlap(new Bounds(box.center + step, box.size), sphere, 0f))
+				if (!boxSphereOverlap(new Bounds(box.center + step, box.size), sphere))
 				{
 					return float.PositiveInfinity;
 				}
@@ -325,7 +325,7 @@ namespace UnityEngine
 				{
 					float middle = (free + blocked) * 0.5f;
 					step[axis] = sign * middle;
-					if (boxSphereOverlap(new Bounds(box.center + step, box.size), sphere, 0f))
+					if (boxSphereOverlap(new Bounds(box.center + step, box.size), sphere))
 						blocked = middle;
 					else
 						free = middle;
@@ -362,31 +362,29 @@ namespace UnityEngine
 			return result;
 		}
 
-		private static bool boxSphereOverlap(Bounds box, SphereCollider sphere, float tolerance)
+		private static bool boxSphereOverlap(Bounds box, SphereCollider sphere)
 		{
-			float r = sphere.worldRadius - ms_epsilon + tolerance;
+			float r = sphere.worldRadius - ms_epsilon;
 			return (closestPoint(box, sphere.worldCenter) - sphere.worldCenter).sqrMagnitude < r * r;
 		}
 
-		private static bool overlap(Collider a, Collider b, float tolerance)
+		private static bool overlap(Collider a, Collider b)
 		{
 			SphereCollider sphereA = a as SphereCollider, sphereB = b as SphereCollider;
 			if (sphereA != null && sphereB != null)
 			{
-				float r = sphereA.worldRadius + sphereB.worldRadius + tolerance;
+				float r = sphereA.worldRadius + sphereB.worldRadius;
 				return (sphereA.worldCenter - sphereB.worldCenter).sqrMagnitude < r * r;
 			}
 			if (sphereA != null)
 			{
-				return boxSphereOverlap(b.bounds, sphereA, tolerance);
+				return boxSphereOverlap(b.bounds, sphereA);
 			}
 			if (sphereB != null)
 			{
-				return boxSphereOverlap(a.bounds, sphereB, tolerance);
+				return boxSphereOverlap(a.bounds, sphereB);
 			}
-			Bounds boxA = a.bounds, boxB = b.bounds;
-			boxA.Expand(2f * tolerance);
-			return boxA.Intersects(boxB);
+			return a.bounds.Intersects(b.bounds);
 		}
 
 		// One fixed step: rigidbodies fall and move, stopping at solid colliders; then the trigger overlaps.
@@ -422,11 +420,12 @@ namespace UnityEngine
 			List<KeyValuePair<Collider, Vector3>> touched = new List<KeyValuePair<Collider, Vector3>>();
 			foreach (Collider other in solidColliders)
 			{
-				if (other != own && other.GetComponent<Rigidbody>() == null && !(other is CharacterController) && overlap(own, other, 0f))
+				if (other != own && other.GetComponent<Rigidbody>() == null && !(other is CharacterController) && overlap(own, other))
 				{
 					touched.Add(new KeyValuePair<Collider, Vector3>(other, own.bounds.center.y >= other.bounds.center.y ? Vector3.up : Vector3.down));
 				}
 			}
+			// a body is swept as its bounding box
 			for (int axis = 0; axis < 3; axis++)
 			{
 				float distance = Math.Abs(motion[axis]);
@@ -446,7 +445,7 @@ namespace UnityEngine
 						continue;
 					}
 					Vector3 hitNormal;
-					float travel = own is SphereCollider ? sphereSweep((SphereCollider)own, other, axis, sign, distance, out hitNormal) : sweep(box, other, axis, sign, distance, out hitNormal);
+					float travel = sweep(box, other, axis, sign, distance, out hitNormal);
 					if (travel <= allowed && travel < float.PositiveInfinity)
 					{
 						allowed = travel;
@@ -475,12 +474,6 @@ namespace UnityEngine
 					sendCollision(own, contact.Key, contact.Value, impactVelocity);
 				}
 			}
-		}
-
-		// A sphere swept as its bounding box against boxes; against spheres, by centre distance.
-		private static float sphereSweep(SphereCollider own, Collider other, int axis, float sign, float distance, out Vector3 normal)
-		{
-			return sweep(own.bounds, other, axis, sign, distance, out normal);
 		}
 
 		private static void sendCollision(Collider own, Collider other, Vector3 normal, Vector3 velocity)
@@ -535,7 +528,7 @@ namespace UnityEngine
 			{
 				foreach (Collider mover in movers)
 				{
-					if (mover.gameObject != trigger.gameObject && overlap(trigger, mover, 0f))
+					if (mover.gameObject != trigger.gameObject && overlap(trigger, mover))
 					{
 						current.Add(new KeyValuePair<Collider, Collider>(trigger, mover));
 					}
