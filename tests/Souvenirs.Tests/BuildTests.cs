@@ -60,9 +60,7 @@ public class BuildTests : GameTest
 		fx.duration = 0.5f;
 		FXSpawner spawner = Piece("Spawner", new Vector3(2f, 3f, 0f)).AddComponent<FXSpawner>();
 		spawner.m_fx.Add(fx);
-		Message fire = new Message();
-		fire.m_message = MessageType.forceCameraDefaultSize;
-		spawner.m_spawnMessage.Add(fire);
+		spawner.m_spawnMessage.Add(Listen(null, MessageType.forceCameraDefaultSize));
 		Host.RunFrames(1);
 
 		MessageSender.broadcastMessage(MessageType.forceCameraDefaultSize);

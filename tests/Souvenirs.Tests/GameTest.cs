@@ -139,6 +139,15 @@ public abstract class GameTest : IDisposable
 		return gameObject;
 	}
 
+	// A message field as a level sets it: from a sender's MessageSender, or global with no sender.
+	protected static Message Listen(GameObject sender, MessageType type)
+	{
+		Message message = new Message();
+		message.m_sender = sender;
+		message.m_message = type;
+		return message;
+	}
+
 	protected static string GameFile(string name)
 	{
 		return File.ReadAllText(GameManager.getInstance().getBaseDirectory() + name);

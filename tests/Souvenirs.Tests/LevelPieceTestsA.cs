@@ -316,14 +316,6 @@ public class LevelPieceTestsA : GameTest
 		Assert.Equal(0.75f, material.GetTextureOffset("_diffuse").x);
 	}
 
-	private static Message Listen(GameObject sender, MessageType type)
-	{
-		Message message = new Message();
-		message.m_sender = sender;
-		message.m_message = type;
-		return message;
-	}
-
 	// A renderer and a flipbook per name, of four frames over a second.
 	private static SpriteAnimation Animated(GameObject gameObject, params string[] names)
 	{

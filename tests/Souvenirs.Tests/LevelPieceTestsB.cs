@@ -24,14 +24,6 @@ public class LevelPieceTestsB : GameTest
 		MessageSender.broadcastMessage(type);
 	}
 
-	private static Message Listen(MessageType type, GameObject sender = null)
-	{
-		Message message = new Message();
-		message.m_message = type;
-		message.m_sender = sender;
-		return message;
-	}
-
 	// A plate TicTac steps on: a trigger that sends triggerEnter.
 	private static GameObject Plate(string name, float x)
 	{
@@ -63,9 +55,9 @@ public class LevelPieceTestsB : GameTest
 		PathNavigator lift = Navigator("Lift", 0.5f, 2f, -16f, -15f, -14f);
 		lift.m_autoStart = true;
 		lift.m_wayPoints[1].m_waitForPlayer = true;
-		lift.m_wayPoints[1].m_continueMessage = Listen(triggerEnter, Plate("Plate", 3f));
-		lift.m_startMessages.Add(Listen(scriptedSequence_03));
-		lift.m_stopMessages.Add(Listen(scriptedSequence_04));
+		lift.m_wayPoints[1].m_continueMessage = Listen(Plate("Plate", 3f), triggerEnter);
+		lift.m_startMessages.Add(Listen(null, scriptedSequence_03));
+		lift.m_stopMessages.Add(Listen(null, scriptedSequence_04));
 		GameObject block = Piece("Block", new Vector3(-18f, 0.5f, 0f));
 		block.tag = "stompBlock";
 		block.AddComponent<BoxCollider>();
@@ -110,7 +102,7 @@ public class LevelPieceTestsB : GameTest
 		PathNavigator bridge = Navigator("Bridge", 3f, 1f, -16f, -15f, -14f);
 		bridge.m_autoStartDelay = 0.5f;
 		bridge.m_goAndBack = true;
-		bridge.m_wayPoints[2].m_catchUpMessage = Listen(triggerEnter, Plate("CatchUpPlate", 3f));
+		bridge.m_wayPoints[2].m_catchUpMessage = Listen(Plate("CatchUpPlate", 3f), triggerEnter);
 		List<MessageType> heard = Heard(bridge, navigatorReverse, navigatorEnd, navigatorReset);
 
 		Host.RunFrames(20);
@@ -148,8 +140,8 @@ public class LevelPieceTestsB : GameTest
 		rockSpawner.m_minimumTimeBetweenRocks = 0.1f;
 		rockSpawner.m_maximumTimeBetweenRocks = 0.2f;
 		rockSpawner.m_rockPrefab = Scenes.RockPrefab();
-		rockSpawner.m_deactivateMessages.Add(Listen(scriptedSequence_01));
-		rockSpawner.m_activateMessages.Add(Listen(scriptedSequence_02));
+		rockSpawner.m_deactivateMessages.Add(Listen(null, scriptedSequence_01));
+		rockSpawner.m_activateMessages.Add(Listen(null, scriptedSequence_02));
 		GameObject fallingRock = Host.Prefab("FallingRock");
 		fallingRock.AddComponent<Renderer>();
 		fallingRock.AddComponent<SphereCollider>().radius = 0.1f;
@@ -159,7 +151,7 @@ public class LevelPieceTestsB : GameTest
 		prefabSpawner.m_prefab = fallingRock;
 		prefabSpawner.m_bounds = new Bounds(Vector3.zero, new Vector3(2f, 1f, 0f));
 		prefabSpawner.m_quantity = 3;
-		prefabSpawner.m_fireMessage = Listen(scriptedSequence_03);
+		prefabSpawner.m_fireMessage = Listen(null, scriptedSequence_03);
 
 		// rocks appear at random points of the spawner's area, five at most
 		Host.RunFrames(1);
@@ -291,14 +283,14 @@ public class LevelPieceTestsB : GameTest
 		{
 			SouvenirDisplay.SouvenirData souvenir = new SouvenirDisplay.SouvenirData();
 			souvenir.texture = new Texture2D(128, 128);
-			souvenir.showMessage = Listen(scriptedSequence_01 + i);
-			souvenir.hideMessage = Listen(scriptedSequence_03);
+			souvenir.showMessage = Listen(null, scriptedSequence_01 + i);
+			souvenir.hideMessage = Listen(null, scriptedSequence_03);
 			display.m_souvenirs.Add(souvenir);
 		}
 		SouvenirMaterialize materialize = Frame("Materialize").gameObject.AddComponent<SouvenirMaterialize>();
 		materialize.m_animationDuration = 0.5f;
-		materialize.m_showMessages.Add(Listen(scriptedSequence_02));
-		materialize.m_hideMessages.Add(Listen(scriptedSequence_03));
+		materialize.m_showMessages.Add(Listen(null, scriptedSequence_02));
+		materialize.m_hideMessages.Add(Listen(null, scriptedSequence_03));
 		Material ghost = materialize.renderer.material;
 		Host.RunFrames(1);
 		Assert.Equal(-1f, center.material.GetFloat("_direction"));
@@ -335,7 +327,7 @@ public class LevelPieceTestsB : GameTest
 	{
 		BootGame();
 		ScriptedSequence cutscene = Piece("Cutscene", Vector3.zero).AddComponent<ScriptedSequence>();
-		cutscene.m_start = Listen(triggerEnter, Plate("Plate", 3f));
+		cutscene.m_start = Listen(Plate("Plate", 3f), triggerEnter);
 		ScriptedSequence.ScriptStage walk = new ScriptedSequence.ScriptStage();
 		walk.startPosition = Piece("A", new Vector3(-2f, 0.46f, 0f));
 		walk.endPosition = Piece("B", new Vector3(-4f, 0.46f, 0f));
@@ -352,7 +344,7 @@ public class LevelPieceTestsB : GameTest
 		MoveTo follower = Piece("Follower", new Vector3(-6f, 3f, 0f)).AddComponent<MoveTo>();
 		follower.m_target = Piece("FollowerTarget", new Vector3(-2f, 3f, 0f));
 		follower.m_transitionDuration = 0.5f;
-		follower.m_start = Listen(scriptedSequenceStart, cutscene.gameObject);
+		follower.m_start = Listen(cutscene.gameObject, scriptedSequenceStart);
 		Host.RunFrames(10);
 		Assert.Equal(-6f, follower.transform.position.x);
 
@@ -382,8 +374,8 @@ public class LevelPieceTestsB : GameTest
 		SetTicTacState freeze = Piece("Freeze", Vector3.zero).AddComponent<SetTicTacState>();
 		freeze.m_state = TicTacStates.scripted;
 		freeze.m_subState = TicTacSubStates.sitting;
-		freeze.m_setStateMessage = Listen(scriptedSequence_05);
-		freeze.m_setSubStateMessage = Listen(scriptedSequence_05);
+		freeze.m_setStateMessage = Listen(null, scriptedSequence_05);
+		freeze.m_setSubStateMessage = Listen(null, scriptedSequence_05);
 		Host.RunFrames(30);
 		Send(scriptedSequence_05);
 		float x = TicTac.transform.position.x;
@@ -400,7 +392,7 @@ public class LevelPieceTestsB : GameTest
 		Timer once = Piece("Timer", Vector3.zero).AddComponent<Timer>();
 		once.m_duration = 0.5f;
 		once.m_messagesToSend.AddRange(new MessageType[] { scriptedSequence_01, timerEnded });
-		once.m_resetMessages.Add(Listen(scriptedSequence_05));
+		once.m_resetMessages.Add(Listen(null, scriptedSequence_05));
 		List<MessageType> heard = Heard(once, scriptedSequence_01, timerEnded);
 		int globally = 0;
 		MessageSender.listenToMessage(timerEnded, () => globally++);
@@ -423,8 +415,8 @@ public class LevelPieceTestsB : GameTest
 		loop.m_loops = true;
 		loop.m_isActive = false;
 		loop.m_messagesToSend.Add(scriptedSequence_02);
-		loop.m_activateMessages.Add(Listen(scriptedSequence_03));
-		loop.m_deactivateMessages.Add(Listen(scriptedSequence_04));
+		loop.m_activateMessages.Add(Listen(null, scriptedSequence_03));
+		loop.m_deactivateMessages.Add(Listen(null, scriptedSequence_04));
 		List<float> fired = new List<float>();
 		loop.registerForMessage(scriptedSequence_02, () => fired.Add(Time.time));
 		Host.RunFrames(60);
@@ -453,20 +445,20 @@ public class LevelPieceTestsB : GameTest
 		GameObject wall = Piece("Wall", new Vector3(-6f, 1f, 0f)), vines = Piece("Vines", new Vector3(-7f, 1f, 0f));
 		DisableObject switcher = Piece("Switcher", Vector3.zero).AddComponent<DisableObject>();
 		switcher.m_objects.AddRange(new GameObject[] { wall, vines });
-		switcher.m_disableMessage = Listen(triggerEnter, plateA);
-		switcher.m_enableMessage = Listen(triggerEnter, plateB);
+		switcher.m_disableMessage = Listen(plateA, triggerEnter);
+		switcher.m_enableMessage = Listen(plateB, triggerEnter);
 		FXSpawner sparks = Piece("Sparks", new Vector3(-5f, 2f, 0f)).AddComponent<FXSpawner>();
 		FXManager.FXParameters fx = new FXManager.FXParameters();
 		fx.prefab = Scenes.FXPrefab("sparks");
 		sparks.m_fx.Add(fx);
-		sparks.m_spawnMessage.Add(Listen(triggerEnter, plateB));
+		sparks.m_spawnMessage.Add(Listen(plateB, triggerEnter));
 		GameObject door = Piece("Door", new Vector3(-8f, 1f, 0f));
 		door.AddComponent<Renderer>();
 		SpriteAnimation doorAnimation = door.AddComponent<SpriteAnimation>();
 		doorAnimation.m_animations = new FlipBook[] { Scenes.Animation("closed", 1, 1f, false), Scenes.Animation("open", 4, 0.5f, false) };
 		PlayAnimation opener = door.AddComponent<PlayAnimation>();
 		PlayAnimation.AnimationMessage open = new PlayAnimation.AnimationMessage();
-		open.message = Listen(scriptedSequence_01);
+		open.message = Listen(null, scriptedSequence_01);
 		open.animationName = "open";
 		opener.m_playMessages.Add(open);
 		Host.RunFrames(1);

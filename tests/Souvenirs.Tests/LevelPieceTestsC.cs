@@ -8,14 +8,6 @@ using Xunit;
 // script calls, each run in a small scene.
 public class LevelPieceTestsC : GameTest
 {
-	private static Message Sent(GameObject sender, MessageType type)
-	{
-		Message message = new Message();
-		message.m_sender = sender;
-		message.m_message = type;
-		return message;
-	}
-
 	private static Timer TimerPiece(string name, float duration, params MessageType[] messages)
 	{
 		Timer timer = Piece(name, Vector3.zero).AddComponent<Timer>();
@@ -33,7 +25,7 @@ public class LevelPieceTestsC : GameTest
 		follow.m_followPlayer = true;
 		follow.m_followX = true;
 		follow.m_maintainOffset = true;
-		follow.m_start.Add(Sent(start.gameObject, MessageType.timerEnded));
+		follow.m_start.Add(Listen(start.gameObject, MessageType.timerEnded));
 		CatchUp catchUp = Piece("Far", new Vector3(0f, 5f, 0f)).AddComponent<CatchUp>();
 		catchUp.m_targetIsPlayer = true;
 		catchUp.m_catchUpFactor = new Vector3(0.25f, 1f, 1f);
@@ -94,8 +86,8 @@ public class LevelPieceTestsC : GameTest
 		butterfly.m_waveObject.AddComponent<Renderer>().material.SetFloat("_expandDuration", 1f);
 		butterfly.m_mask = Scenes.Child("ButterflyMask", butterflyObject, new Vector3(-5f, 3f, 0f));
 		butterfly.m_mask.AddComponent<Renderer>();
-		butterfly.m_activateMessage = Sent(control.gameObject, MessageType.timerEnded);
-		butterfly.m_endMessage_01 = Sent(end.gameObject, MessageType.timerEnded);
+		butterfly.m_activateMessage = Listen(control.gameObject, MessageType.timerEnded);
+		butterfly.m_endMessage_01 = Listen(end.gameObject, MessageType.timerEnded);
 		butterfly.m_endStartPoint_01 = Piece("EndStart1", Vector3.zero);
 		butterfly.m_endStartPoint_02 = Piece("EndStart2", Vector3.zero);
 		Host.RunFrames(1);

@@ -456,15 +456,6 @@ public class PlayTestsB : GameTest
 		Assert.True(ViewOffset.magnitude < 0.01f);
 	}
 
-	// A trigger zone whose enter and exit messages a level's camera target listens to.
-	private static Message TriggerMessage(GameObject trigger, MessageType type)
-	{
-		Message message = new Message();
-		message.m_sender = trigger;
-		message.m_message = type;
-		return message;
-	}
-
 	// Job 28
 	[Fact]
 	public void ACameraTargetTakesTheViewAndItsSizeWhileTicTacIsInItsZonePuzzlesOnlyWithTheHelpOn()
@@ -475,15 +466,15 @@ public class PlayTestsB : GameTest
 		CameraTarget target = Piece("Target", new Vector3(4f, 3f, 0f)).AddComponent<CameraTarget>();
 		target.m_arbitrarySize = true;
 		target.m_size = 5f;
-		target.m_setAsTarget.Add(TriggerMessage(zone, MessageType.triggerEnter));
-		target.m_clearToTicTac.Add(TriggerMessage(zone, MessageType.triggerExit));
+		target.m_setAsTarget.Add(Listen(zone, MessageType.triggerEnter));
+		target.m_clearToTicTac.Add(Listen(zone, MessageType.triggerExit));
 		GameObject puzzleZone = TriggerBox("PuzzleZone", new Vector3(-3f, 1f, 0f), new Vector3(2f, 2f, 1f));
 		puzzleZone.AddComponent<Trigger>();
 		CameraTarget puzzle = Piece("Puzzle", new Vector3(-4f, 4f, 0f)).AddComponent<CameraTarget>();
 		puzzle.m_isPuzzle = true;
 		puzzle.m_forceSleepSize = true;
-		puzzle.m_setAsTarget.Add(TriggerMessage(puzzleZone, MessageType.triggerEnter));
-		puzzle.m_clearToTicTac.Add(TriggerMessage(puzzleZone, MessageType.triggerExit));
+		puzzle.m_setAsTarget.Add(Listen(puzzleZone, MessageType.triggerEnter));
+		puzzle.m_clearToTicTac.Add(Listen(puzzleZone, MessageType.triggerExit));
 		Host.RunFrames(240);
 
 		Hold(KeyCode.D, 60);

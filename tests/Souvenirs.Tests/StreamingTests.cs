@@ -213,7 +213,7 @@ public class StreamingTests : GameTest
 		loader.m_spawnTimer.AddComponent<Timer>().m_isActive = false;
 		SceneLoader.SpawnPoint spawn = new SceneLoader.SpawnPoint();
 		spawn.m_spawnPoint = TicTacTrigger(name + "_spawn", root, west + new Vector3(5f, 0.46f, 0f), Vector3.one);
-		spawn.m_messages = new List<Message> { Message(spawn.m_spawnPoint.AddComponent<Trigger>().gameObject) };
+		spawn.m_messages = new List<Message> { Listen(spawn.m_spawnPoint.AddComponent<Trigger>().gameObject, MessageType.triggerEnter) };
 		loader.m_spawnPoints.Add(spawn);
 		string[] neighbours = { westScene, eastScene };
 		string[] ends = { "_west", "_east" };
@@ -226,19 +226,11 @@ public class StreamingTests : GameTest
 				exit.m_connectionPoint = Scenes.Child(name + ends[i], root, west + new Vector3(10f * i, 0f, 0f));
 				exit.m_connectTo = neighbours[i] + ends[1 - i];
 				GameObject exitTrigger = TicTacTrigger(name + "_exitTo_" + neighbours[i], root, west + new Vector3(1f + 8f * i, 0.5f, 0f), Vector3.one);
-				exit.m_exitMessage = Message(exitTrigger.AddComponent<Trigger>().gameObject);
+				exit.m_exitMessage = Listen(exitTrigger.AddComponent<Trigger>().gameObject, MessageType.triggerEnter);
 				loader.m_exitScenes.Add(exit);
 			}
 		}
 		root.SetActive(true);
-	}
-
-	private static Message Message(GameObject trigger)
-	{
-		Message message = new Message();
-		message.m_sender = trigger;
-		message.m_message = MessageType.triggerEnter;
-		return message;
 	}
 
 	[Fact]
