@@ -145,17 +145,18 @@ namespace UnityEngine
 			}
 		}
 
-		private static void callAll(string message)
+		// OnRenderImage goes only to the scripts of an object that holds a camera.
+		private static void callAll(string message, params object[] args)
 		{
 			foreach (Component component in ms_components.ToArray())
 			{
-				if (component.m_started && isRunning(component))
+				if (component.m_started && isRunning(component) && (message != "OnRenderImage" || component.m_gameObject.GetComponent<Camera>() != null))
 				{
 					if (message == "OnGUI")
 					{
 						GUI.changed = false;
 					}
-					send(component, message);
+					send(component, message, args);
 				}
 			}
 		}
@@ -187,6 +188,8 @@ namespace UnityEngine
 			callAll("Update");
 			runCoroutines();
 			callAll("LateUpdate");
+			// The engine renders here: the source is a screen-sized texture, the destination the screen (null).
+			callAll("OnRenderImage", new RenderTexture(Screen.width, Screen.height, 24), null);
 			Event.beginGUI();
 			callAll("OnGUI");
 			GUI.endFrame();

@@ -135,14 +135,18 @@ public class LevelPieceTestsC : GameTest
 	[Fact]
 	public void TheRenderPassesGiveTheirCamerasScreenSizedTargetsAndTheOverlayItsReplacementTag()
 	{
-		CameraPostProcess post = Piece("PostProcess", Vector3.zero).AddComponent<CameraPostProcess>();
+		// the post-process and the hint combine sit on cameras, as in a level, so the engine sends them OnRenderImage
+		CameraPostProcess post = CameraPiece("PostProcess").gameObject.AddComponent<CameraPostProcess>();
+		post.m_distortion = post.gameObject.AddComponent<Renderer>().material;
+		post.m_overlay = Piece("Overlay material", Vector3.zero).AddComponent<Renderer>().material;
 		Camera[] passes = { CameraPiece("Base"), CameraPiece("Distortion"), CameraPiece("Overlay") };
 		post.m_baseCamera = passes[0].gameObject;
 		post.m_distortionCamera = passes[1].gameObject;
 		post.m_overlayCamera = passes[2].gameObject;
 		Shader alwaysVisible = new Shader();
 		passes[2].gameObject.AddComponent<CameraOverlay>().m_replacementShader = alwaysVisible;
-		GroundHintTest hint = Piece("GroundHint", Vector3.zero).AddComponent<GroundHintTest>();
+		GroundHintTest hint = CameraPiece("GroundHint").gameObject.AddComponent<GroundHintTest>();
+		hint.m_combine = hint.gameObject.AddComponent<Renderer>().material;
 		Camera[] hintCameras = { CameraPiece("Hint1"), CameraPiece("Hint2"), CameraPiece("Hint3") };
 		hint.m_camera1 = hintCameras[0].gameObject;
 		hint.m_camera2 = hintCameras[1].gameObject;
@@ -163,19 +167,22 @@ public class LevelPieceTestsC : GameTest
 		Assert.Same(hint.m_rt2, hintCameras[1].targetTexture);
 		Assert.Same(hint.m_rt3, hintCameras[2].targetTexture);
 		Assert.Equal(Screen.height, hint.m_rt3.height);
+		Assert.Same(passes[1].targetTexture, post.m_distortion.GetTexture("_distortionBuffer"));
+		Assert.Same(hint.m_rt2, hint.m_combine.GetTexture("_alpha"));
 
-		// a new screen size: the buffers are made again at that size
+		// a new screen size: the next render pass sees it, and the frame after makes the buffers again at that size
 		RenderTexture oldBase = passes[0].targetTexture;
 		int width = Screen.width, height = Screen.height;
 		bool fullScreen = Screen.fullScreen;
 		Screen.SetResolution(1024, 768, false);
 		try
 		{
-			post.initializeBuffers();
+			Host.RunFrames(2);
 			Assert.NotSame(oldBase, passes[0].targetTexture);
 			Assert.Equal(1024, passes[1].targetTexture.width);
 			Assert.Equal(768, passes[2].targetTexture.height);
 			Assert.Equal(1024f / 768f, passes[0].aspect, 4);
+			Assert.Empty(Host.Exceptions);
 		}
 		finally
 		{
