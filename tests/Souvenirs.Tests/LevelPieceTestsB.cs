@@ -262,6 +262,14 @@ public class LevelPieceTestsB : GameTest
 		Assert.Contains("souvenir_03=2", saved);
 		Assert.Contains("souvenir_05=2", saved);
 		Assert.Contains("souvenir_01=0", saved);
+
+		// with the default offset, of no height, a puzzle level with TicTac locks too
+		Parallax level = Piece("LevelPuzzle", TicTac.transform.position + new Vector3(0.01f, 0f, 0f)).AddComponent<Parallax>();
+		level.m_relativeTo = Parallax.PointOfView.player;
+		level.m_lockWhenAligned = true;
+		Layer("Level", level.gameObject, 2f, level);
+		Host.RunFrames(2);
+		Assert.True(level.m_locked);
 		Assert.Empty(Host.Exceptions);
 	}
 

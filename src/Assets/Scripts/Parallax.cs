@@ -61,8 +61,8 @@ public class Parallax : MessageSender
         // Compute the offset, relative to the maximum at the distance of 10
         // (A value of 1 is the maximum possible offset, 0 means no offset)
         Vector3 offset = transform.position - pointOfViewObject.transform.position;
-        float xOffset = Mathf.Clamp01(Mathf.Abs(offset.x / m_maximumOffsetAtDistance.x));
-        float yOffset = Mathf.Clamp01(Mathf.Abs(offset.y / m_maximumOffsetAtDistance.y));
+        float xOffset = offset.x != 0.0f ? Mathf.Clamp01(Mathf.Abs(offset.x / m_maximumOffsetAtDistance.x)) : 0.0f;
+        float yOffset = offset.y != 0.0f ? Mathf.Clamp01(Mathf.Abs(offset.y / m_maximumOffsetAtDistance.y)) : 0.0f;
 
         m_isAligned = false;
         if(m_lockWhenAligned && xOffset < m_alignementBias && yOffset < m_alignementBias)
