@@ -152,8 +152,10 @@ public class SoundManager : MonoBehaviour
 
         if (track.m_audioSource.volume - track.m_volume * m_musicVolume < 0.001f)
         {
+            // Fade out from the level the track has reached, not from full volume
+            float level = track.m_targetVolume == track.m_volume ? Mathf.Clamp01(track.m_transitionAge / track.m_transitionDuration) : 1f - Mathf.Clamp01(track.m_transitionAge / track.m_transitionDuration);
             track.m_targetVolume = 0f;
-            track.m_transitionAge = 0f;
+            track.m_transitionAge = transitionDuration * (1f - level);
             track.m_transitionDuration = transitionDuration;
         }
     }
