@@ -74,7 +74,7 @@ public class Sound : MonoBehaviour {
 		
 		// Play
 		if (m_isPlaying == false) {	
-			if (m_startDelay != 0.0f && m_startAge >= m_startDelay) {
+			if (m_startDelay != 0.0f && m_startAge >= m_startDelay && m_played == false) {
 				play();
 			}
 		}
