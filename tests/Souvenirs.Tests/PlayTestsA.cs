@@ -374,6 +374,11 @@ public class PlayTestsA : GameTest
 		Assert.Equal(3, Rocks.Count);
 		Assert.Null(GameObject.Find("RockGhost(Clone)"));
 		Vector3 resting = first.transform.position;
+		// a zone that keeps rocks from staying, left for a while and then moved away, no longer holds the rock
+		GameObject zone = TriggerBox("NoGhostZone", resting, new Vector3(0.5f, 0.5f, 1f));
+		zone.tag = "preventStaticRockZone";
+		Host.RunFrames(5);
+		zone.transform.position += new Vector3(0f, 10f, 0f);
 		Host.RunFrames(30);
 		PressOneFrame(KeyCode.Mouse0);
 		Host.RunFrames(1);

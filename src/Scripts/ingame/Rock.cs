@@ -92,7 +92,11 @@ public class Rock : MonoBehaviour
 				ms_lastRockSoundTime = Time.time;
 			}
 		}
-		else if(other.CompareTag("preventStaticRockZone"))
+	}
+
+	void OnTriggerEnter(Collider other)
+	{
+		if(other.CompareTag("preventStaticRockZone"))
 			++m_preventStaticRockZoneContacts;
 	}
 
