@@ -188,6 +188,7 @@ public class RootDoor : MonoBehaviour
 		}
 		else 
 		{
+			m_door.transform.position = m_endPosition.transform.position;
 			m_state = RootDoorStates.opened;
 			m_ageInState = 0;
 		}
@@ -234,6 +235,7 @@ public class RootDoor : MonoBehaviour
 		}
 		else
 		{
+			m_door.transform.position = m_startPosition.transform.position;
 			m_state = RootDoorStates.endDelay;
 			m_ageInState = 0;
 		}
@@ -294,7 +296,7 @@ public class RootDoor : MonoBehaviour
 			if(m_allowContinuousOpening)
 			{
 				m_state = RootDoorStates.startDelay;
-				m_ageInState = m_startDelayDuration * (1 - m_ageInState / m_endDelayDuration);
+				m_ageInState = m_endDelayDuration != 0 ? m_startDelayDuration * (1 - m_ageInState / m_endDelayDuration) : 0;
 			}
 		}
 	}
@@ -304,7 +306,7 @@ public class RootDoor : MonoBehaviour
 		if(m_state == RootDoorStates.startDelay)
 		{
 			m_state = RootDoorStates.endDelay;
-			m_ageInState = m_endDelayDuration * (1 - m_ageInState / m_startDelayDuration);
+			m_ageInState = m_startDelayDuration != 0 ? m_endDelayDuration * (1 - m_ageInState / m_startDelayDuration) : 0;
 		}
 		else if(m_state == RootDoorStates.opening)
 		{
