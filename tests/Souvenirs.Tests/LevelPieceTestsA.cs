@@ -82,7 +82,14 @@ public class LevelPieceTestsA : GameTest
 		trigger.m_fadeInMessage = MessageType.triggerExit;
 		Host.RunFrames(1);
 		TicTac.teleportTo(new Vector3(-4f, 0.46f, 0f));
-		Host.RunFrames(65);
+		Host.RunFrames(2);
+		// it fades out from where its fade in had got to
+		Assert.InRange(track.volume, 0.1f, 0.13f);
+		Host.RunFrames(63);
+		Assert.Equal(0f, track.volume);
+		// fading a silent track out again keeps it silent
+		SoundManager.getInstance().fadeOutTrack(0, 1f);
+		Host.RunFrames(1);
 		Assert.Equal(0f, track.volume);
 		TicTac.teleportTo(new Vector3(0f, 0.46f, 0f));
 		Host.RunFrames(30);
@@ -122,6 +129,14 @@ public class LevelPieceTestsA : GameTest
 		GameManager.getInstance().pauseGame(false);
 		Host.RunFrames(2);
 		Assert.True(birds.GetComponent<AudioSource>().isPlaying && chime.GetComponent<AudioSource>().isPlaying);
+
+		// the delayed sound plays once: it ends with its clip, and a stop lasts
+		Host.RunFrames(310);
+		Assert.False(birds.isPlaying() || birds.GetComponent<AudioSource>().isPlaying);
+		birds.play();
+		birds.stop();
+		Host.RunFrames(2);
+		Assert.False(birds.GetComponent<AudioSource>().isPlaying);
 	}
 
 	// Job 14: waves raise the switch's activation; past half it sends switchActivated and the door runs through
@@ -198,6 +213,15 @@ public class LevelPieceTestsA : GameTest
 		TicTac.teleportTo(new Vector3(0f, 0.46f, 0f));
 		Assert.True(RunUntil(() => doorAnimation.getCurrentAnimationName() == "endDelay", 150));
 		Assert.Equal(1f, door.transform.position.y, 1);
+
+		// with no end delay, a switch hit just as the door has closed opens it again
+		rootDoor.m_endDelayDuration = 0f;
+		Host.RunFrames(1);
+		rootDoor.open();
+		Assert.True(RunUntil(() => rootDoor.getLastMovement().y < 0f, 150));
+		Assert.True(RunUntil(() => rootDoor.getLastMovement() == Vector3.zero, 90));
+		rootDoor.open();
+		Assert.True(RunUntil(() => door.transform.position.y > 2.9f, 90));
 	}
 
 	// Job 15: a wave in the room and in the block's right detector sends it right until it meets the wall; it
@@ -241,6 +265,14 @@ public class LevelPieceTestsA : GameTest
 		Assert.False(TicTac.isDead());
 		Assert.True(RunUntil(() => TicTac.isDead(), 90));
 		Assert.Contains(TicTac.getSubState(), new TicTacSubStates[] { TicTacSubStates.hitByBlock, TicTacSubStates.hitByBlockDead });
+
+		// sent left, it stops against a step that only meets the lower part of its side
+		Scenes.Solid("Step", Piece("Steps", Vector3.zero), new Vector3(3.3f, 0.15f, 0f), new Vector3(1f, 0.3f, 1f));
+		Host.RunFrames(150);
+		Wave(7.5f, 0.5f);
+		Assert.True(RunUntil(() => block.isMoving(), 3));
+		Assert.True(RunUntil(() => !block.isMoving(), 120));
+		Assert.Equal(new Vector3(4.5f, 0.5f, 0f), blockObject.transform.position);
 	}
 
 	// Job 16: rocks entering a growing wall make platforms at their height, clamped to the wall; a platform turns

@@ -141,24 +141,24 @@ public class StompBlock : MonoBehaviour
 			m_material.SetTexture("_diffuse", m_safeTexture);
 
 			// Stop progressiveley on direction
-			float minDistance = info.distance;
-			if(info1.distance < minDistance)
+			float minDistance = isStopHit(info) ? info.distance : Mathf.Infinity;
+			if(isStopHit(info1) && info1.distance < minDistance)
 			{
 				minDistance = info1.distance;
 			}
-			if(info2.distance < minDistance)
+			if(isStopHit(info2) && info2.distance < minDistance)
 			{
 				minDistance = info2.distance;
 			}
-			if(info3.distance < minDistance)
+			if(isStopHit(info3) && info3.distance < minDistance)
 			{
 				minDistance = info3.distance;
 			}
-			if(info4.distance < minDistance)
+			if(isStopHit(info4) && info4.distance < minDistance)
 			{
 				minDistance = info4.distance;
 			}
-			if(info5.distance < minDistance)
+			if(isStopHit(info5) && info5.distance < minDistance)
 			{
 				minDistance = info5.distance;
 			}
@@ -184,6 +184,12 @@ public class StompBlock : MonoBehaviour
 		}
 
 		playerCollision();
+	}
+
+	// Does the hit stop the block (ground or another block) ?
+	private static bool isStopHit(RaycastHit info)
+	{
+		return info.transform != null && (info.transform.tag.Contains("solidGround") || info.transform.tag.Contains("stompBlock"));
 	}
 	
 	void FixedUpdate ()
@@ -300,6 +306,7 @@ public class StompBlock : MonoBehaviour
 			m_recoveryAge = 0;
 			m_state = StompBlockState.idle;
 			m_material.SetColor("_color", m_unsafeColor);
+			m_material.SetTexture("_diffuse", m_unsafeTexture);
 		}
 	}
 	
