@@ -148,7 +148,7 @@ public class ButterflyController : MonoBehaviour {
             float expandDuration = m_waveObjectMaterial.GetFloat("_expandDuration");
             float currentAge = m_waveObjectMaterial.GetFloat("_currentAge");
 
-            if (currentAge < expandDuration - Time.deltaTime) {
+            if (currentAge < expandDuration) {
                 currentAge += Time.deltaTime;
             }
 

@@ -23,7 +23,7 @@ public class DrawGizmo : MonoBehaviour
             case GizmoType.sphere :
                 if(m_useCollider)
                 {
-                    Gizmos.DrawSphere((collider as SphereCollider).center, (collider as SphereCollider).radius);
+                    Gizmos.DrawSphere(collider.bounds.center, (collider as SphereCollider).radius);
                 }
                 else
                 {
@@ -34,7 +34,7 @@ public class DrawGizmo : MonoBehaviour
             case GizmoType.wireSphere :
                 if(m_useCollider)
                 {
-                    Gizmos.DrawWireSphere((collider as SphereCollider).center, (collider as SphereCollider).radius);
+                    Gizmos.DrawWireSphere(collider.bounds.center, (collider as SphereCollider).radius);
                 }
                 else
                 {
