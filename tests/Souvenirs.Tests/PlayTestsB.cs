@@ -124,6 +124,12 @@ public class PlayTestsB : GameTest
 		GameObject late = waves.createWave(parameters);
 		Host.RunFrames(1);
 		Assert.True(late == null);
+
+		// a destroyed manager no longer hears the enable message
+		Object.Destroy(waves.gameObject);
+		Host.RunFrames(1);
+		MessageSender.broadcastMessage(MessageType.enableWaveManager);
+		Assert.False(waves.m_isActive);
 	}
 
 	// Job 9
@@ -398,6 +404,14 @@ public class PlayTestsB : GameTest
 		MessageSender.broadcastMessage(MessageType.forceCameraSleepSize);
 		Host.RunFrames(60);
 		Near(7.5f, MainCamera.orthographicSize);
+
+		// a destroyed manager no longer hears the size messages
+		Camera camera = MainCamera;
+		Object.Destroy(CameraManager.getInstance().gameObject);
+		Host.RunFrames(1);
+		camera.orthographicSize = 1f;
+		MessageSender.broadcastMessage(MessageType.forceCameraDefaultSize);
+		Assert.Equal(1f, camera.orthographicSize);
 	}
 
 	// Job 27

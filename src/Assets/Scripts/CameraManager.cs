@@ -70,28 +70,18 @@ public class CameraManager : MonoBehaviour {
         forceSleepSize(true);
         m_positionTransitionDuration = m_smoothPositionDuration;
         m_sizeTransitionDuration = m_outwardSizeTransitionDuration;
-        MessageSender.listenToMessage(MessageType.forceCameraDefaultSize, delegate() {
-            forceDefaultSize(true);
-        });
-        MessageSender.listenToMessage(MessageType.forceCameraSleepSize, delegate() {
-            forceSleepSize(true);
-        });
-        MessageSender.listenToMessage(MessageType.freeCameraSize, delegate() {
-            forceDefaultSize(false);
-        });
+        MessageSender.listenToMessage(MessageType.forceCameraDefaultSize, forceCameraDefaultSize);
+        MessageSender.listenToMessage(MessageType.forceCameraSleepSize, forceCameraSleepSize);
+        MessageSender.listenToMessage(MessageType.freeCameraSize, freeCameraSize);
         MessageSender.listenToMessage(MessageType.setCameraTargetToTicTac,
                                       setTargetToTicTac);
         MessageSender.listenToMessage(MessageType.setCameraTargetToButterfly,
                                       setTargetToButterfly);
         MessageSender.listenToMessage(MessageType.centerCamera, center);
         MessageSender.listenToMessage(MessageType.transitionToCameraDefaultSize,
-                                      delegate() {
-            forceDefaultSize(true, true);
-        });
+                                      transitionToCameraDefaultSize);
         MessageSender.listenToMessage(MessageType.transitionToCameraSleepSize,
-                                      delegate() {
-            forceSleepSize(true, true);
-        });
+                                      transitionToCameraSleepSize);
 
         MessageSender.listenToMessage(MessageType.preventPlayerCameraMovement,
                                       preventPlayerCameraMovement);
@@ -100,28 +90,18 @@ public class CameraManager : MonoBehaviour {
 	}
 
     private void OnDestroy() {
-        MessageSender.stopListeningToMessage(MessageType.forceCameraDefaultSize, delegate() {
-            forceDefaultSize(true);
-        });
-        MessageSender.stopListeningToMessage(MessageType.forceCameraSleepSize, delegate() {
-            forceSleepSize(true);
-        });
-        MessageSender.stopListeningToMessage(MessageType.freeCameraSize, delegate() {
-            forceDefaultSize(false);
-        });
+        MessageSender.stopListeningToMessage(MessageType.forceCameraDefaultSize, forceCameraDefaultSize);
+        MessageSender.stopListeningToMessage(MessageType.forceCameraSleepSize, forceCameraSleepSize);
+        MessageSender.stopListeningToMessage(MessageType.freeCameraSize, freeCameraSize);
         MessageSender.stopListeningToMessage(MessageType.setCameraTargetToTicTac,
                                              setTargetToTicTac);
         MessageSender.stopListeningToMessage(MessageType.setCameraTargetToButterfly,
                                              setTargetToButterfly);
         MessageSender.stopListeningToMessage(MessageType.centerCamera, center);
         MessageSender.stopListeningToMessage(MessageType.transitionToCameraDefaultSize,
-                                             delegate() {
-            forceDefaultSize(true, true);
-        });
+                                             transitionToCameraDefaultSize);
         MessageSender.stopListeningToMessage(MessageType.transitionToCameraSleepSize,
-                                             delegate() {
-            forceSleepSize(true, true);
-        });
+                                             transitionToCameraSleepSize);
         MessageSender.stopListeningToMessage(MessageType.preventPlayerCameraMovement,
                                              preventPlayerCameraMovement);
         MessageSender.stopListeningToMessage(MessageType.allowPlayerCameraMovement,
@@ -332,6 +312,26 @@ public class CameraManager : MonoBehaviour {
         if (force && !transition) {
             setSize(m_sleepSize);
         }
+    }
+
+    private void forceCameraDefaultSize() {
+        forceDefaultSize(true);
+    }
+
+    private void forceCameraSleepSize() {
+        forceSleepSize(true);
+    }
+
+    private void freeCameraSize() {
+        forceDefaultSize(false);
+    }
+
+    private void transitionToCameraDefaultSize() {
+        forceDefaultSize(true, true);
+    }
+
+    private void transitionToCameraSleepSize() {
+        forceSleepSize(true, true);
     }
 
     public void teleportTo(Vector3 position) {

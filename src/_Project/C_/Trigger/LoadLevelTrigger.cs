@@ -14,25 +14,18 @@ public class LoadLevelTrigger : Trigger
 	{
 		setupTrigger ();
 	
-		registerForMessage( m_message, new MessageCallback(
-			delegate()
-			{
-				SceneManager.load( m_levelName, m_spawnIndex );
-			}));
-		m_loadMessage.register(new MessageCallback(
-			delegate()
-			{
-				SceneManager.load( m_levelName, m_spawnIndex );
-			}));
+		registerForMessage( m_message, loadLevel );
+		m_loadMessage.register( loadLevel );
 	}
 	
 	void OnDestroy()
 	{
-		unregisterForMessage(m_message, new MessageCallback(
-			delegate()
-			{
-				SceneManager.load( m_levelName, m_spawnIndex );
-			}));
+		unregisterForMessage(m_message, loadLevel);
 		m_loadMessage.unregister();
+	}
+	
+	private void loadLevel()
+	{
+		SceneManager.load( m_levelName, m_spawnIndex );
 	}
 }

@@ -32,32 +32,14 @@ public class WavesManager : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		MessageSender.listenToMessage(MessageType.enableWaveManager, new MessageCallback(
-			delegate()
-			{
-				m_isActive = true;
-			}));
-		MessageSender.listenToMessage(MessageType.disableWaveManager, new MessageCallback(
-			delegate()
-			{
-				m_isActive = false;
-				clearAllWaves();
-			}));
+		MessageSender.listenToMessage(MessageType.enableWaveManager, enableWaveManager);
+		MessageSender.listenToMessage(MessageType.disableWaveManager, disableWaveManager);
 	}
 	
 	void OnDestroy()
 	{
-		MessageSender.stopListeningToMessage(MessageType.enableWaveManager, new MessageCallback(
-			delegate()
-			{
-				m_isActive = true;
-			}));
-		MessageSender.stopListeningToMessage(MessageType.disableWaveManager, new MessageCallback(
-			delegate()
-			{
-				m_isActive = false;
-				clearAllWaves();
-			}));
+		MessageSender.stopListeningToMessage(MessageType.enableWaveManager, enableWaveManager);
+		MessageSender.stopListeningToMessage(MessageType.disableWaveManager, disableWaveManager);
 	}
 	
 	// Update is called once per frame
@@ -232,6 +214,17 @@ public class WavesManager : MonoBehaviour
 	public float getWavesZPosition()
 	{
 		return m_wavesZPosition;
+	}
+	
+	private void enableWaveManager()
+	{
+		m_isActive = true;
+	}
+	
+	private void disableWaveManager()
+	{
+		m_isActive = false;
+		clearAllWaves();
 	}
 	
 	public void clearAllWaves()
