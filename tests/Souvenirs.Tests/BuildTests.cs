@@ -51,6 +51,21 @@ public class BuildTests : GameTest
 	}
 
 	[Fact]
+	public void ATriggerOnASolidColliderIsMadeATriggerAndReportsTicTac()
+	{
+		BootGame();
+		Tip tip = Pieces.Tip("right", MessageType.gotItLeftRight, new Vector3(3f, 0.5f, 0f));
+		Collider box = Host.FindAll<TipTrigger>()[0].collider;
+		box.isTrigger = false;
+		Host.RunFrames(2);
+		Assert.True(box.isTrigger);
+
+		TicTac.teleportTo(new Vector3(3f, 0.46f, 0f));
+		Host.RunFrames(2);
+		Assert.True(tip.m_bubble.activeSelf);
+	}
+
+	[Fact]
 	public void AnFXSpawnerPlacesItsEffectAtItsOffsetUntilTheEffectEnds()
 	{
 		BootGame();

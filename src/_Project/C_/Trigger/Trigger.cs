@@ -6,6 +6,7 @@ public class Trigger : MessageSender
 	public void setupTrigger()
 	{
 		collider.enabled = true;
+		collider.isTrigger = true;
 	}
 	
 	// Only Tic Tac's entries count
