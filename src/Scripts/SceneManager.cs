@@ -31,6 +31,7 @@ public class SceneManager : MessageSender {
 	public static Dictionary<string, SceneStatus>	ms_scenesStatus = new Dictionary<string, SceneStatus>();
 	
 	private bool					m_sendSpawnMessage;
+	private List<MessageCallback>	m_spawnCallbacks = new List<MessageCallback>();
 	
 	public static void load(string sceneName, int spawnIndex) {
 		if (isLoading() == false) {
@@ -137,11 +138,12 @@ public class SceneManager : MessageSender {
 
 		for (int i = 0 ; i < m_spawns.Count ; i++) {
 			int temp = i;
-			m_spawns[temp].m_trigger.GetComponent<Trigger>().registerForMessage(MessageType.triggerEnter,(() => {
+			m_spawnCallbacks.Add(() => {
 				ms_currentSceneName = gameObject.name;
 				ms_spawnIndex = temp;
 				ms_spawnPosition = m_spawns[temp].m_position.transform.position;
-			}));
+			});
+			m_spawns[temp].m_trigger.GetComponent<Trigger>().registerForMessage(MessageType.triggerEnter, m_spawnCallbacks[temp]);
 		}
 	}
 	
@@ -152,15 +154,11 @@ public class SceneManager : MessageSender {
 				trigger.GetComponent<Trigger>().unregisterForMessage(MessageType.triggerEnter, enterScene);
 			}
 		}
-		for (int i = 0 ; i < m_spawns.Count ; i++) {
+		for (int i = 0 ; i < m_spawnCallbacks.Count ; i++) {
 			int temp = i;
 			GameObject trigger = m_spawns[temp].m_trigger;
 			if (trigger != null) {
-				trigger.GetComponent<Trigger>().unregisterForMessage(MessageType.triggerEnter, (() => {
-					ms_currentSceneName = gameObject.name;
-					ms_spawnIndex = temp;
-					ms_spawnPosition = m_spawns[temp].m_position.transform.position;
-				}));
+				trigger.GetComponent<Trigger>().unregisterForMessage(MessageType.triggerEnter, m_spawnCallbacks[temp]);
 			}
 		}
 	}

@@ -97,9 +97,11 @@ public class ScriptedSequence : MessageSender {
 	}
 
 	private void stopSequence() {
-		m_started = false;
-		m_ticTacManager.scriptedSequenceEnded(m_endState, m_endSubState);
-		sendMessage (MessageType.scriptedSequenceEnd);
+		if (m_started == true) {
+			m_started = false;
+			m_ticTacManager.scriptedSequenceEnded(m_endState, m_endSubState);
+			sendMessage (MessageType.scriptedSequenceEnd);
+		}
 	}
 
 	public void OnDrawGizmos() {

@@ -22,6 +22,13 @@ public class CameraPostProcess : MonoBehaviour
         initializeBuffers();
     }
 
+    void OnDestroy() {
+        Destroy(m_baseBuffer);
+        Destroy(m_distortionBuffer);
+        Destroy(m_overlayBuffer);
+        Destroy(m_workingBuffer);
+    }
+
     void Update() {
         if (!m_isInitialized) {
             initializeBuffers();
@@ -33,24 +40,28 @@ public class CameraPostProcess : MonoBehaviour
 
         if (m_baseBuffer != null) {
              m_baseBuffer.Release();
+             Destroy(m_baseBuffer);
              m_baseBuffer = null;
              m_baseCamera.GetComponent<Camera>().aspect = aspect;
         }
 
         if (m_distortionBuffer != null) {
              m_distortionBuffer.Release();
+             Destroy(m_distortionBuffer);
              m_distortionBuffer = null;
              m_distortionCamera.GetComponent<Camera>().aspect = aspect;
         }
 
         if (m_overlayBuffer != null) {
             m_overlayBuffer.Release();
+            Destroy(m_overlayBuffer);
             m_overlayBuffer = null;
             m_overlayCamera.GetComponent<Camera>().aspect = aspect;
         }
 
         if (m_workingBuffer != null) {
             m_workingBuffer.Release();
+            Destroy(m_workingBuffer);
             m_workingBuffer = null;
         }
 

@@ -78,7 +78,7 @@ public class Tip : MonoBehaviour
 	private bool				m_needSetup = true;
 	private Vector3				m_scale  = Vector3.one;
 
-	private List<GameObject>	m_keysGameObject = null;
+	private List<GameObject>	m_keysGameObject = new List<GameObject>();
 	private List<Material>		m_materials = new List<Material>();
 	private bool				m_currentModeIsPad  = false;
 	private bool				m_isVisible = false;

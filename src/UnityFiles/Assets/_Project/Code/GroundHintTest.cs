@@ -24,6 +24,12 @@ public class GroundHintTest : MonoBehaviour {
 		m_camera3.GetComponent<Camera>().targetTexture = m_rt3;
 	}
 	
+	void OnDestroy () {
+		Destroy(m_rt1);
+		Destroy(m_rt2);
+		Destroy(m_rt3);
+	}
+	
 	// Update is called once per frame
 	void Update () {
 	

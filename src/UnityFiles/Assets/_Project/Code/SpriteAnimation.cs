@@ -96,7 +96,7 @@ public class SpriteAnimation : MonoBehaviour {
 		}
 		
 		if (index == animation.m_frameCount) {
-			index--;	
+			index--;
 		}
 		
 		int row 		= index/animation.m_columnCount;
@@ -145,6 +145,10 @@ public class SpriteAnimation : MonoBehaviour {
 		}
 		else {
 			index 	= index + (int)((1.0f-m_elapsedTime / animation.m_duration) * animation.m_frameCount);
+		}
+		
+		if (index > animation.m_frameCount) {
+			index--;
 		}
 		
 		return index;
