@@ -107,6 +107,7 @@ namespace UnityEngine
 	{
 		MouseDown = 0,
 		KeyDown = 4,
+		Repaint = 7,
 	}
 
 	// The GUI event of the frame: the first key or mouse button that went down, if any.

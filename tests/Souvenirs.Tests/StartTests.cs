@@ -120,6 +120,12 @@ public class StartTests : GameTest
 		Click("mine");
 		Click(Line("delete"));
 		Assert.False(File.Exists(saves + "mine.sav"));
+		// Escape in the very frame after a load opens the menu again
+		Click("autosave");
+		Host.Click(Line("load"));
+		Host.RunFrames(1);
+		OpenMenu();
+		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]
@@ -154,6 +160,14 @@ public class StartTests : GameTest
 		Click(Line("autoGrabIvy"));
 		Click(Line("optionCancel"));
 		Assert.True(GameData.getInstance().getBool("config.cfg", "game", "autoGrabIvy"));
+		// a full screen and a resolution chosen, then cancelled, stay off the screen and the config
+		Click(Line("options"));
+		Click(Line("useFullScreen"));
+		Click("1024 * 768");
+		Click(Line("optionCancel"));
+		Assert.False(Screen.fullScreen);
+		Assert.Equal(1280, Screen.width);
+		Assert.True(GameData.getInstance().getBool("config.cfg", "game", "useWindow"));
 
 		Click(Line("options"));
 		Click(Line("optionDefault"));

@@ -126,7 +126,10 @@ public class DebugScreenshot : MonoBehaviour
                     break;
                 case SendState.sent:
                     GUI.Label(new Rect(0, 0, Screen.width, Screen.height), Localisation.getInstance().getLine("screenshotSent"), m_textStyle);
-                    m_sendAge += Time.deltaTime;
+                    if (Event.current.type == EventType.Repaint)
+                    {
+                        m_sendAge += Time.deltaTime;
+                    }
                     if (m_sendAge >= m_sendDisplayDuration)
                     {
                         m_sendState = SendState.idle;
@@ -135,7 +138,10 @@ public class DebugScreenshot : MonoBehaviour
                     break;
                 case SendState.failed:
                     GUI.Label(new Rect(0, 0, Screen.width, Screen.height), Localisation.getInstance().getLine("screenshotFailed"), m_textStyle);
-                    m_sendAge += Time.deltaTime;
+                    if (Event.current.type == EventType.Repaint)
+                    {
+                        m_sendAge += Time.deltaTime;
+                    }
                     if (m_sendAge >= m_sendDisplayDuration)
                     {
                         m_sendState = SendState.idle;
@@ -144,7 +150,10 @@ public class DebugScreenshot : MonoBehaviour
                     break;
                 case SendState.error:
                     GUI.Label(new Rect(0, 0, Screen.width, Screen.height), Localisation.getInstance().getLine("screenshotError"), m_textStyle);
-                    m_sendAge += Time.deltaTime;
+                    if (Event.current.type == EventType.Repaint)
+                    {
+                        m_sendAge += Time.deltaTime;
+                    }
                     if (m_sendAge >= m_sendDisplayDuration)
                     {
                         m_sendState = SendState.idle;
@@ -192,6 +201,7 @@ public class DebugScreenshot : MonoBehaviour
         FileStream fs = File.OpenRead(path + fileName);
         Byte[] data = new byte[fs.Length];
         fs.Read(data, 0, (int)fs.Length);
+        fs.Close();
 
         WWWForm form = new WWWForm();
         form.AddBinaryData("feedbackScreenshot", data, fileName);

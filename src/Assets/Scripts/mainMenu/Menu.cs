@@ -174,8 +174,10 @@ public class Menu : MonoBehaviour
 				}
 			}
 
-			if (m_gameData.getBool ("useFullScreen"))
+			if (m_gameData.getBool ("config.cfg", "game", "useFullScreen"))
 				m_selectedWindowMode = 1;
+			else
+				m_selectedWindowMode = 0;
 		}
 		else if (m_isVisible && m_currentMenu == MenuItem.main && Input.GetKeyDown (KeyCode.Escape))
 		{
@@ -278,7 +280,8 @@ public class Menu : MonoBehaviour
 
 		case FeedbackState.sent:
 			GUI.Label (new Rect (0, 0, Screen.width, Screen.height), Localisation.getInstance ().getLine ("feedbackSent"));
-			m_sendAge += Time.deltaTime;
+			if (Event.current.type == EventType.Repaint)
+				m_sendAge += Time.deltaTime;
 
 			if (m_sendAge >= m_sendDisplayDuration)
 			{
@@ -290,7 +293,8 @@ public class Menu : MonoBehaviour
 
 		case FeedbackState.failed:
 			GUI.Label (new Rect (0, 0, Screen.width, Screen.height), Localisation.getInstance ().getLine ("feedbackFailed"));
-			m_sendAge += Time.deltaTime;
+			if (Event.current.type == EventType.Repaint)
+				m_sendAge += Time.deltaTime;
 
 			if (m_sendAge >= m_sendDisplayDuration)
 			{
@@ -302,7 +306,8 @@ public class Menu : MonoBehaviour
 
 		case FeedbackState.error:
 			GUI.Label (new Rect (0, 0, Screen.width, Screen.height), Localisation.getInstance ().getLine ("feedbackError"));
-			m_sendAge += Time.deltaTime;
+			if (Event.current.type == EventType.Repaint)
+				m_sendAge += Time.deltaTime;
 
 			if (m_sendAge >= m_sendDisplayDuration)
 			{
@@ -646,6 +651,10 @@ public class Menu : MonoBehaviour
 		if (GUI.Button (window.getLineRect (0.25f), m_localisation.getLine ("optionCancel")))
 		{
 			m_gameData.loadFile ("config.cfg");
+			m_selectedWindowMode = Screen.fullScreen ? 1 : 0;
+			for (int i = 0;i < resolutions.Length;++i)
+				if (resolutions[i].width == Screen.width && resolutions[i].height == Screen.height)
+					m_currentResolution = i;
 			m_updateScreenSettings = true;
 			m_currentMenu = MenuItem.main;
 		}
