@@ -56,7 +56,7 @@ public class BorderlessWindow : MonoBehaviour
 
         if (borderless == true)
         {
-            if (m_isBorderless == false)
+            if (m_isBorderless == false || width != Screen.width || height != Screen.height)
             {
                 Screen.SetResolution(width, height, false);
                 m_mustRemoveBorder = true;
