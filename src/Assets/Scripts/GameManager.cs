@@ -116,15 +116,11 @@ public class GameManager : MonoBehaviour
 
         initializeWindow();
 
-        MessageSender.listenToMessage(MessageType.hideAllTips, delegate() { Tip.hideAll(); });
+        MessageSender.listenToMessage(MessageType.hideAllTips, hideAllTips);
         
         MessageSender.listenToMessage(MessageType.sceneStartLoading, sceneStartLoading);
 
-        MessageSender.listenToMessage(MessageType.save, delegate()
-                                      {
-                                          TicTacManager.getInstance().commitEmitters();
-                                          save("autosave.sav");
-                                      });
+        MessageSender.listenToMessage(MessageType.save, autosave);
 
         if (m_configuration.fileExists(m_saveGamesDirectory + "autosave.sav"))
         {
@@ -138,19 +134,26 @@ public class GameManager : MonoBehaviour
     
     void OnDestroy()
     {
-        MessageSender.stopListeningToMessage(MessageType.hideAllTips, delegate() { Tip.hideAll(); });
+        MessageSender.stopListeningToMessage(MessageType.hideAllTips, hideAllTips);
         
         MessageSender.stopListeningToMessage(MessageType.sceneStartLoading, sceneStartLoading);
 
-        MessageSender.stopListeningToMessage(MessageType.save, delegate()
-                                             {
-                                                 TicTacManager.getInstance().commitEmitters();
-                                                 save("autosave.sav");
-                                             });
+        MessageSender.stopListeningToMessage(MessageType.save, autosave);
 
         MessageSender.clear();
 
         Application.RegisterLogCallback(null);
+    }
+
+    private void hideAllTips()
+    {
+        Tip.hideAll();
+    }
+
+    private void autosave()
+    {
+        TicTacManager.getInstance().commitEmitters();
+        save("autosave.sav");
     }
     
     void Update()
