@@ -630,9 +630,10 @@ public class InputManagerGUIHelper: MonoBehaviour
 	/// Save user preference into a text file. Key states and deadzone values are stored.
 	public void save(string filePathAndName)
 	{
+		StreamWriter outfile = null;
 		try
 		{
-			StreamWriter outfile = File.CreateText(filePathAndName);
+			outfile = File.CreateText(filePathAndName);
 			
 			Dictionary<string, InputManager.KeyState> commands = m_inputManager.getAllKeyStates();
 			foreach (var item in commands)
@@ -645,14 +646,22 @@ public class InputManagerGUIHelper: MonoBehaviour
 		catch (System.Exception)
 		{
 		}
+		finally
+		{
+			if (outfile != null)
+			{
+				outfile.Close();
+			}
+		}
 	}
 
 	/// Load user preference from a text file.
 	public void load(string filePathAndName)
 	{
+		StreamReader inFile = null;
 		try
 		{
-			StreamReader inFile = File.OpenText(filePathAndName);
+			inFile = File.OpenText(filePathAndName);
 			Dictionary<string, InputManager.KeyState> commands = m_inputManager.getAllKeyStates();
 			
 			foreach (var item in commands)
@@ -684,6 +693,13 @@ public class InputManagerGUIHelper: MonoBehaviour
 		}
 		catch (System.Exception)
 		{
+		}
+		finally
+		{
+			if (inFile != null)
+			{
+				inFile.Close();
+			}
 		}
 	}
 

@@ -143,6 +143,10 @@ public class GameData
                     }
                 }
             }
+            else
+            {
+                m_value = new List<int>();
+            }
         }
     }
 
@@ -266,13 +270,13 @@ public class GameData
 
                     string currentGroupName = string.Empty;
                     string text = stream.ReadLine();
-                    while (stream.EndOfStream == false)
+                    while (text != null)
                     {
                         if (text.Length != 0)
                         {
                             if (text[0] != '[')
                             {
-                                string[] values = text.Split('=');
+                                string[] values = text.Split(new char[] { '=' }, 2);
 
                                 if (m_groups.ContainsKey(currentGroupName) == true)
                                 {

@@ -34,7 +34,7 @@ public class Localisation {
 				line = file.ReadLine();
 				if(line != null && line.Contains("=") && line.Length > 2) {
 					string[] tmp = line.Split(new char[] {'='});
-					if(tmp.Length == 2) {
+					if(tmp.Length == 2 && !m_localeNames.ContainsKey(tmp[0])) {
 						m_locales.Add(tmp[0]);
 						m_localeNames.Add(tmp[0], tmp[1]);
 					}
@@ -52,7 +52,7 @@ public class Localisation {
 							line = localeFile.ReadLine();
 							if(line != null && line.Contains("=")) {
 								string[] tmp = line.Split(new char[] {'='}, 2);
-								localeLines.Add(tmp[0], tmp[1]);
+								localeLines[tmp[0]] = tmp[1];
 							}
 						}
 
