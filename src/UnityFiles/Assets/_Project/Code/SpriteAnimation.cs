@@ -96,7 +96,7 @@ public class SpriteAnimation : MonoBehaviour {
 		}
 		
 		if (index == animation.m_frameCount) {
-			index--;
+			index--;	
 		}
 		
 		int row 		= index/animation.m_columnCount;
