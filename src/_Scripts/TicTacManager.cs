@@ -128,15 +128,15 @@ public class TicTacManager : MonoBehaviour
 		
 		MessageSender.listenToMessage(MessageType.lockInputs, new MessageCallback(lockInputs));
 		MessageSender.listenToMessage(MessageType.unlockInputs, new MessageCallback(unlockInputs));
-		MessageSender.listenToMessage(MessageType.allowJump, new MessageCallback(delegate{allowJump(true);}) );
-		MessageSender.listenToMessage(MessageType.preventJump, new MessageCallback(delegate{allowJump(false);}) );
-		MessageSender.listenToMessage(MessageType.preventClockTics, new MessageCallback(delegate{setPreventClockWaves(true);}) );
-		MessageSender.listenToMessage(MessageType.allowClockTics, new MessageCallback(delegate{setPreventClockWaves(false);}) );
+		MessageSender.listenToMessage(MessageType.allowJump, new MessageCallback(allowJumping) );
+		MessageSender.listenToMessage(MessageType.preventJump, new MessageCallback(preventJumping) );
+		MessageSender.listenToMessage(MessageType.preventClockTics, new MessageCallback(preventClockTics) );
+		MessageSender.listenToMessage(MessageType.allowClockTics, new MessageCallback(allowClockTics) );
 		MessageSender.listenToMessage(MessageType.forceClockTic, new MessageCallback(forceClockWave) );
-		MessageSender.listenToMessage(MessageType.disableMask, new MessageCallback(delegate{setMaskOpacity(0.0f);}) );
-		MessageSender.listenToMessage(MessageType.enableMask, new MessageCallback(delegate{setMaskOpacity(1.0f);}) );
-		MessageSender.listenToMessage(MessageType.enterVoid, new MessageCallback(delegate{m_isInVoid = true;}) );
-		MessageSender.listenToMessage(MessageType.exitVoid, new MessageCallback(delegate{m_isInVoid = false;}) );
+		MessageSender.listenToMessage(MessageType.disableMask, new MessageCallback(disableMask) );
+		MessageSender.listenToMessage(MessageType.enableMask, new MessageCallback(enableMask) );
+		MessageSender.listenToMessage(MessageType.enterVoid, new MessageCallback(enterVoid) );
+		MessageSender.listenToMessage(MessageType.exitVoid, new MessageCallback(exitVoid) );
 		MessageSender.listenToMessage(MessageType.deactivateCollider, new MessageCallback(deactivateCollider));
 		MessageSender.listenToMessage(MessageType.activateCollider, new MessageCallback(activateCollider));
 	}
@@ -147,17 +147,57 @@ public class TicTacManager : MonoBehaviour
 
 		MessageSender.stopListeningToMessage(MessageType.lockInputs, new MessageCallback(lockInputs));
 		MessageSender.stopListeningToMessage(MessageType.unlockInputs, new MessageCallback(unlockInputs));
-		MessageSender.stopListeningToMessage(MessageType.allowJump, new MessageCallback(delegate{allowJump(true);}) );
-		MessageSender.stopListeningToMessage(MessageType.preventJump, new MessageCallback(delegate{allowJump(false);}) );
-		MessageSender.stopListeningToMessage(MessageType.preventClockTics, new MessageCallback(delegate{setPreventClockWaves(true);}) );
-		MessageSender.stopListeningToMessage(MessageType.allowClockTics, new MessageCallback(delegate{setPreventClockWaves(false);}) );
+		MessageSender.stopListeningToMessage(MessageType.allowJump, new MessageCallback(allowJumping) );
+		MessageSender.stopListeningToMessage(MessageType.preventJump, new MessageCallback(preventJumping) );
+		MessageSender.stopListeningToMessage(MessageType.preventClockTics, new MessageCallback(preventClockTics) );
+		MessageSender.stopListeningToMessage(MessageType.allowClockTics, new MessageCallback(allowClockTics) );
 		MessageSender.stopListeningToMessage(MessageType.forceClockTic, new MessageCallback(forceClockWave) );
-		MessageSender.stopListeningToMessage(MessageType.disableMask, new MessageCallback(delegate{setMaskOpacity(0.0f);}) );
-		MessageSender.stopListeningToMessage(MessageType.enableMask, new MessageCallback(delegate{setMaskOpacity(1.0f);}) );
-		MessageSender.stopListeningToMessage(MessageType.enterVoid, new MessageCallback(delegate{m_isInVoid = true;}) );
-		MessageSender.stopListeningToMessage(MessageType.exitVoid, new MessageCallback(delegate{m_isInVoid = false;}) );
+		MessageSender.stopListeningToMessage(MessageType.disableMask, new MessageCallback(disableMask) );
+		MessageSender.stopListeningToMessage(MessageType.enableMask, new MessageCallback(enableMask) );
+		MessageSender.stopListeningToMessage(MessageType.enterVoid, new MessageCallback(enterVoid) );
+		MessageSender.stopListeningToMessage(MessageType.exitVoid, new MessageCallback(exitVoid) );
 		MessageSender.stopListeningToMessage(MessageType.deactivateCollider, new MessageCallback(deactivateCollider));
 		MessageSender.stopListeningToMessage(MessageType.activateCollider, new MessageCallback(activateCollider));
+	}
+
+	private void allowJumping()
+	{
+		allowJump(true);
+	}
+
+	private void preventJumping()
+	{
+		allowJump(false);
+	}
+
+	private void preventClockTics()
+	{
+		setPreventClockWaves(true);
+	}
+
+	private void allowClockTics()
+	{
+		setPreventClockWaves(false);
+	}
+
+	private void disableMask()
+	{
+		setMaskOpacity(0.0f);
+	}
+
+	private void enableMask()
+	{
+		setMaskOpacity(1.0f);
+	}
+
+	private void enterVoid()
+	{
+		m_isInVoid = true;
+	}
+
+	private void exitVoid()
+	{
+		m_isInVoid = false;
 	}
 
 	// Update is called once per frame
@@ -271,7 +311,7 @@ public class TicTacManager : MonoBehaviour
 			// If still significantly moving stick => increase
 			if (Mathf.Abs(m_aimHorizontal) > 0.2f || Mathf.Abs(m_aimVertical) > 0.2f)
 			{
-				if (Mathf.Abs(m_aimHorizontal) <= padThreshold ||
+				if (Mathf.Abs(m_aimHorizontal) <= padThreshold &&
 				    Mathf.Abs(m_aimVertical) < padThreshold)
 				{
 					m_rightStickMoveDuration += Time.deltaTime;
@@ -326,6 +366,7 @@ public class TicTacManager : MonoBehaviour
 		m_throw = false;
 		m_throwHold = false;
 		m_throwReleased = false;
+		m_throwEmitter = false;
 		m_silence = false;
 		m_mousePosition = m_inputManager.getMousePosition();
 		m_cameraButtonDown = false;

@@ -138,6 +138,16 @@ public class PlayTestsA : GameTest
 		Assert.Equal(TicTacStates.inAir, TicTac.getState());
 		Assert.True(TicTac.transform.position.x <= stop + 1e-3f);
 		Assert.True(TicTac.getCurrentSpeed().x < 0.1f);
+
+		// TicTac gone, the mask and void messages no longer reach him nor his material
+		TicTacManager ticTac = TicTac;
+		Material material = ticTac.renderer.material;
+		Object.Destroy(ticTac.gameObject);
+		Host.RunFrames(1);
+		MessageSender.broadcastMessage(MessageType.enableMask);
+		MessageSender.broadcastMessage(MessageType.enterVoid);
+		Assert.Equal(new Color(0f, 0f, 0f), material.GetColor("_color"));
+		Assert.False(ticTac.isInVoid());
 	}
 
 	[Fact]
@@ -404,6 +414,13 @@ public class PlayTestsA : GameTest
 		Assert.True(rock.transform.position.y > 1.9f);
 		Assert.NotNull(GameObject.Find("rockImpact(Clone)"));
 		Assert.Contains(Host.FindAll<SoundWave>(), wave => wave.transform.parent == null && Mathf.Abs(wave.transform.position.y - rock.transform.position.y) < 1e-3f);
+
+		// TicTac gone, the messages no longer reach his thrower
+		TicTacThrow thrower = TicTacThrow.getInstance();
+		Object.Destroy(TicTac.gameObject);
+		Host.RunFrames(1);
+		MessageSender.broadcastMessage(MessageType.preventToThrowRocks);
+		Assert.True(thrower.m_isAllowedToThrowRocks);
 	}
 
 	[Fact]

@@ -204,7 +204,7 @@ public class TicTacMovements : MonoBehaviour
 				m_movement += new Vector3(0f, -m_gravity * m_gravityMultiplier * Time.deltaTime);
 			}
 			
-			if (m_currentHorizontalSpeed < m_blockCornerEjectSpeed)
+			if (Mathf.Abs(m_currentHorizontalSpeed) < m_blockCornerEjectSpeed)
 			{
 				RaycastResult middleResult = getGroundNormal(m_characterController.height * 0.5f + 0.2f, 0f, false);
 				if (middleResult.normal == Vector3.zero)
@@ -232,7 +232,7 @@ public class TicTacMovements : MonoBehaviour
 				RaycastHit hit;
 				if (Physics.Raycast(raycastRay, out hit, (m_movement.magnitude * Time.deltaTime) + m_skinWidth))
 				{
-					m_movement = m_movement.normalized * hit.distance * 1.001f;
+					m_movement = m_movement.normalized * (hit.distance * 1.001f / Time.deltaTime);
 					m_currentHorizontalSpeed = 0f;
 				}
 			}

@@ -146,6 +146,7 @@ public class TicTacSound : MonoBehaviour
 		
 		if (m_spriteAnimationComponent.getCurrentAnimationName() == "run" && currentFrameIndex != m_lastFrameIndex)
 		{
+			m_lastFrameIndex = currentFrameIndex;
 			if (currentFrameIndex == 2 || currentFrameIndex == 5)
 			{	
 				GameObject sound_wave_object = WavesManager.getInstance().createWave(m_footStepWaveParameters);
@@ -158,7 +159,6 @@ public class TicTacSound : MonoBehaviour
 					new Vector3(transform.position.x + signXOffset, 
 						transform.position.y + m_footStepWaveOffset.y,
 								WavesManager.getInstance().getWavesZPosition());
-				m_lastFrameIndex = m_spriteAnimationComponent.getCurrentFrameIndex();
 				
 				if (TicTacManager.getInstance().isInWaterZone() == false)
 				{
@@ -254,7 +254,7 @@ public class TicTacSound : MonoBehaviour
 			// Force wave on climb start
 			if (m_previousState != TicTacStates.climbing)
 			{
-				m_climbInIvyWaveAge += m_climbInIvyWaveInterval;
+				m_climbInIvyWaveAge = m_climbInIvyWaveInterval;
 			}
 			
 			// wave at intervale

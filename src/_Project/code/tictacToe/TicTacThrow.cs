@@ -48,20 +48,26 @@ public class TicTacThrow : MonoBehaviour
     m_cameraComponent = CameraManager.getInstance().getCameraObject().GetComponent<Camera>();
     m_ticTacManager = TicTacManager.getInstance();
 
-    MessageSender.listenToMessage( MessageType.allowToThrowRocks, delegate
-                                                                     { m_isAllowedToThrowRocks = true; });
+    MessageSender.listenToMessage( MessageType.allowToThrowRocks, allowToThrowRocks );
 
-    MessageSender.listenToMessage( MessageType.preventToThrowRocks, delegate
-                                                                     { m_isAllowedToThrowRocks = false; });
+    MessageSender.listenToMessage( MessageType.preventToThrowRocks, preventToThrowRocks );
   }
 
   void OnDestroy()
   {
-    MessageSender.stopListeningToMessage( MessageType.allowToThrowRocks, delegate
-                                                                         { m_isAllowedToThrowRocks = true; });
+    MessageSender.stopListeningToMessage( MessageType.allowToThrowRocks, allowToThrowRocks );
 
-    MessageSender.stopListeningToMessage( MessageType.preventToThrowRocks, delegate
-                                                                           { m_isAllowedToThrowRocks = false; });
+    MessageSender.stopListeningToMessage( MessageType.preventToThrowRocks, preventToThrowRocks );
+  }
+
+  void allowToThrowRocks()
+  {
+    m_isAllowedToThrowRocks = true;
+  }
+
+  void preventToThrowRocks()
+  {
+    m_isAllowedToThrowRocks = false;
   }
 
   public void update()
@@ -211,7 +217,7 @@ public class TicTacThrow : MonoBehaviour
   public void removeRock( GameObject rock )
   {
     // the throw trail is still there
-    for (int i = 0; i < rock.transform.childCount; i++)
+    for (int i = rock.transform.childCount - 1; i >= 0; i--)
     {
       rock.transform.GetChild(i).transform.parent = null;
     }
