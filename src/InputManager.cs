@@ -117,7 +117,7 @@ public class InputManager
 
 	public Dictionary<string, KeyState> m_commands = new Dictionary<string, KeyState>();
 
-	private float m_lastUpdateAge = -1.0f;
+	private float m_lastUpdateTime = -1.0f;
 
 	/// Create a keyboard key command.
 	public void createCommand(string commandName, KeyCode keyCode_1, KeyCode keyCode_2 = KeyCode.None)
@@ -318,10 +318,10 @@ public class InputManager
 	// Update the state of call keys once per sequence of game loop.
 	private void update()
 	{
-		if (m_lastUpdateAge != Time.time)
+		if (m_lastUpdateTime != Time.time)
 		{
 			// Update time stamp
-			m_lastUpdateAge = Time.time;
+			m_lastUpdateTime = Time.time;
 
 			// Default information is a mouse or keyboard event
 			bool commandHasBeenPressed = false;

@@ -141,7 +141,7 @@ public class InputManagerGUIHelper: MonoBehaviour
 		InputManager.KeyState newKeyState = new InputManager.KeyState();
 		
 		// Is still edition required
-		bool stopEdition = true;
+		bool stillEditing = true;
 
 		// Support cancel
 		if (Input.GetKeyDown(m_cancelKey))
@@ -264,7 +264,7 @@ public class InputManagerGUIHelper: MonoBehaviour
 					newKeyState.keyCode_2 = getMouseInput();
 				}
 
-				stopEdition = false;
+				stillEditing = false;
 			}
 			else if (Event.current.type == EventType.KeyDown || Event.current.shift)
 			{
@@ -278,7 +278,7 @@ public class InputManagerGUIHelper: MonoBehaviour
 					newKeyState.keyCode_2 = getKeyboardInput();
 				}
 
-				stopEdition = false;
+				stillEditing = false;
 			}
 			else
 			{
@@ -310,12 +310,12 @@ public class InputManagerGUIHelper: MonoBehaviour
 							newKeyState.direction_2 = axisState.direction_1;
 						}
 
-						stopEdition = false;
+						stillEditing = false;
 					}
 				}
 				else
 				{
-					stopEdition = false;
+					stillEditing = false;
 				}
 			}
 		}
@@ -323,7 +323,7 @@ public class InputManagerGUIHelper: MonoBehaviour
 		GUI.EndGroup();
 
 		// Update edition state
-		if (!stopEdition)
+		if (!stillEditing)
 		{
 			m_currentEditFieldID = -1;
 			m_editPrimary = false;
@@ -386,7 +386,7 @@ public class InputManagerGUIHelper: MonoBehaviour
 		InputManager.KeyState newKeyState = new InputManager.KeyState();
 		
 		// Is still edition required
-		bool stopEdition = true;
+		bool stillEditing = true;
 
 		if (m_currentEditFieldID != fieldID)
 		{
@@ -419,13 +419,13 @@ public class InputManagerGUIHelper: MonoBehaviour
 			if (Event.current.type == EventType.MouseDown)
 			{
 				newKeyState.keyCode_1 = getMouseInput();
-				stopEdition = false;
+				stillEditing = false;
 			}
 			else if (Event.current.type == EventType.KeyDown || Event.current.shift)
 			{
 				// Test Keyboard event
 				newKeyState.keyCode_1 = getKeyboardInput();
-				stopEdition = false;
+				stillEditing = false;
 			}
 			else
 			{
@@ -440,12 +440,12 @@ public class InputManagerGUIHelper: MonoBehaviour
 					{
 						newKeyState.axeName_1 = axisState.axeName_1;
 						newKeyState.direction_1 = axisState.direction_1;
-						stopEdition = false;
+						stillEditing = false;
 					}
 				}
 				else
 				{
-					stopEdition = false;
+					stillEditing = false;
 				}
 			}
 		}	
@@ -453,7 +453,7 @@ public class InputManagerGUIHelper: MonoBehaviour
 		GUI.EndGroup();
 		
 		// Update edition state
-		if (!stopEdition)
+		if (!stillEditing)
 		{
 			m_currentEditFieldID = -1;
 		}

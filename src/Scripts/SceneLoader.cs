@@ -247,8 +247,8 @@ public class SceneLoader : Trigger {
 	private void load() {
 		foreach (SceneExit exit in m_exitScenes) {
 			if (exit.m_sceneName != "noload") {
-				GameObject fullname = GameObject.Find(exit.m_sceneName);
-				if (fullname == null && ms_isInitialized.ContainsKey(exit.m_sceneName) == false) {
+				GameObject scene = GameObject.Find(exit.m_sceneName);
+				if (scene == null && ms_isInitialized.ContainsKey(exit.m_sceneName) == false) {
 					ms_isInitialized[exit.m_sceneName] = false;
 					ms_loadingOperation[exit.m_sceneName] = Application.LoadLevelAdditiveAsync(exit.m_sceneName);
 				}
@@ -261,11 +261,11 @@ public class SceneLoader : Trigger {
 		m_waitToLoad = false;
 		foreach (SceneExit exit in m_exitScenes) {
 			if (exit.m_sceneName != "noload") {
-				GameObject fullname = GameObject.Find(exit.m_sceneName);
-				if (m_exitScene != string.Empty && m_exitScene != exit.m_sceneName && fullname != null) {
-					unregisterLoadedScene(fullname);
-					unregisterDeactivatedScene(fullname);
-					Destroy(fullname);
+				GameObject scene = GameObject.Find(exit.m_sceneName);
+				if (m_exitScene != string.Empty && m_exitScene != exit.m_sceneName && scene != null) {
+					unregisterLoadedScene(scene);
+					unregisterDeactivatedScene(scene);
+					Destroy(scene);
 				}
 			}
 		}

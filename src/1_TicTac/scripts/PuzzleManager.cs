@@ -19,22 +19,22 @@ public class PuzzleManager : MonoBehaviour
 	{
 		List<SouvenirState> souvenirsStates = TicTacManager.getInstance().getSouvenirsStates();
 		souvenirsStates[SceneManager.ms_spawnIndex].m_found = true;
-		for(int souvenirPuzzle = 0; souvenirPuzzle < souvenirsStates.Count; souvenirPuzzle++)
+		for(int i = 0; i < souvenirsStates.Count; i++)
 		{
-			if(!souvenirsStates[souvenirPuzzle].m_found)
+			if(!souvenirsStates[i].m_found)
 			{
-				m_puzzles[souvenirPuzzle].m_root.SetActive(false);
+				m_puzzles[i].m_root.SetActive(false);
 			}
 			else
 			{
-				Parallax parallax = m_puzzles[souvenirPuzzle].m_puzzle.GetComponent<Parallax>();
-				if(m_solveFoundPuzzle || (m_lockSolvedPuzzleAtStart && souvenirsStates[souvenirPuzzle].m_solved))
+				Parallax parallax = m_puzzles[i].m_puzzle.GetComponent<Parallax>();
+				if(m_solveFoundPuzzle || (m_lockSolvedPuzzleAtStart && souvenirsStates[i].m_solved))
 				{
 					parallax.aligneAndLock();
 				}
 				else
 				{
-					int iCopy = souvenirPuzzle;
+					int iCopy = i;
 					parallax.registerForMessage(MessageType.parallaxAligned, () => TicTacManager.getInstance().setSouvenirStates(iCopy, true, true));
 				}
 			}

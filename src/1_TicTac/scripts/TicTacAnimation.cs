@@ -28,7 +28,7 @@ public class TicTacAnimation : MonoBehaviour
 		//get tic tac sub state//
 		TicTacSubStates ticTacState = TicTacManager.getInstance().getSubState();
 
-		Vector2 m_currentSpeed = m_movementsComponent.getCurrentSpeed();
+		Vector2 currentSpeed = m_movementsComponent.getCurrentSpeed();
 		Vector2 throwDirection = m_throwComponent.getThrowDirection();
 
 		// Animation change
@@ -66,7 +66,7 @@ public class TicTacAnimation : MonoBehaviour
 				m_spriteAnimationComponent.setCurrentAnimation("slideThrow");
 				break;
 			case TicTacSubStates.running:
-				if(Mathf.Abs(m_currentSpeed.x) > m_minimumSpeedForRunAnimation)
+				if(Mathf.Abs(currentSpeed.x) > m_minimumSpeedForRunAnimation)
 				{
 					m_spriteAnimationComponent.setCurrentAnimation("run");
 				}
@@ -88,19 +88,19 @@ public class TicTacAnimation : MonoBehaviour
 				m_spriteAnimationComponent.setCurrentAnimation("standUp");
 				break;
 			case TicTacSubStates.climbing:
-				if (m_currentSpeed.x > 0)
+				if (currentSpeed.x > 0)
 				{
 					m_spriteAnimationComponent.setCurrentAnimation("climbSide");
 				}
-				else if (m_currentSpeed.x < 0)
+				else if (currentSpeed.x < 0)
 				{
 					m_spriteAnimationComponent.setCurrentAnimation("climbSide", false, true);
 				}
-				else if (m_currentSpeed.y < 0)
+				else if (currentSpeed.y < 0)
 				{
 					m_spriteAnimationComponent.setCurrentAnimation("climb", false, true);
 				}
-				else if(m_currentSpeed.y > 0)
+				else if(currentSpeed.y > 0)
 				{
 					m_spriteAnimationComponent.setCurrentAnimation("climb");
 				}
@@ -140,11 +140,11 @@ public class TicTacAnimation : MonoBehaviour
 			case TicTacSubStates.jumping:
 			case TicTacSubStates.falling:
 			case TicTacSubStates.sliding:
-				if(m_currentSpeed.x < 0)
+				if(currentSpeed.x < 0)
 				{
 					localScale.x = -1;
 				}
-				else if(m_currentSpeed.x > 0)
+				else if(currentSpeed.x > 0)
 				{
 					localScale.x = 1;					
 				}
@@ -159,7 +159,7 @@ public class TicTacAnimation : MonoBehaviour
 				}
 				break;
 			case TicTacSubStates.throwing:
-				if (m_currentSpeed.x == 0 && throwDirection.x != 0)
+				if (currentSpeed.x == 0 && throwDirection.x != 0)
 				{
 					localScale.x = throwDirection.x / Mathf.Abs(throwDirection.x);
 				}

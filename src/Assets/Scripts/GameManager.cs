@@ -373,17 +373,17 @@ public class GameManager : MonoBehaviour
             List<SouvenirState> souvenirStates = m_ticTacManager.getSouvenirsStates();
             for (int i = 0; i < souvenirStates.Count; i++)
             {
-                int junk = 2;
+                int souvenirInt = 2;
                 if (!souvenirStates[i].m_solved)
                 {
-                    junk--;
+                    souvenirInt--;
                 }
                 if (!souvenirStates[i].m_found)
                 {
-                    junk--;
+                    souvenirInt--;
                 }
 
-                m_configuration.set(string.Format("souvenir_{0:00}", i + 1), junk);
+                m_configuration.set(string.Format("souvenir_{0:00}", i + 1), souvenirInt);
             }
 
             m_configuration.saveFile(m_saveGamesDirectory + fileName);

@@ -92,11 +92,11 @@ public class TicTacMovements : MonoBehaviour
 	
 	public TicTacStates updateGroundInfos()
 	{
-		RaycastResult standardResult = getGroundNormal(m_raycastLength + m_characterController.height * 0.5f, m_characterController.radius, false);
+		RaycastResult rightResult = getGroundNormal(m_raycastLength + m_characterController.height * 0.5f, m_characterController.radius, false);
 		RaycastResult middleResult = getGroundNormal(m_raycastLength + m_characterController.height * 0.5f);
 		RaycastResult leftResult = getGroundNormal(m_raycastLength + m_characterController.height * 0.5f, -(m_characterController.radius), false);
 	
-		m_raycastResult = standardResult;
+		m_raycastResult = rightResult;
 		if (m_raycastResult.distanceFromGround > middleResult.distanceFromGround)
 		{
 			m_raycastResult = middleResult;
