@@ -215,13 +215,13 @@ public class InputManager
 			{
 				m_commands[commandName].axeName_1 = keyState.axeName_1;
 				m_commands[commandName].direction_1 = keyState.direction_1;
-				m_commands[commandName].keyCode_1 = 0;
+				m_commands[commandName].keyCode_1 = KeyCode.None;
 			}
 			else if (keyState.direction_2 != 0)
 			{
 				m_commands[commandName].axeName_2 = keyState.axeName_2;
 				m_commands[commandName].direction_2 = keyState.direction_2;
-				m_commands[commandName].keyCode_2 = 0;
+				m_commands[commandName].keyCode_2 = KeyCode.None;
 			}
 
 			if (m_commands[commandName].direction_1 != 0)
@@ -339,7 +339,7 @@ public class InputManager
 				if (keyState.keyCode_1 != KeyCode.None)
 				{
 					keyHasBeenPressed = Input.GetKey(keyState.keyCode_1);
-					if (keyHasBeenPressed && (int)keyState.keyCode_1 >= 330)
+					if (keyHasBeenPressed && keyState.keyCode_1 >= KeyCode.JoystickButton0)
 					{
 						commandHasBeenPressedWithAJoystick = true;
 					}
@@ -348,7 +348,7 @@ public class InputManager
 				if (keyState.keyCode_2 != KeyCode.None && !keyHasBeenPressed)
 				{
 					keyHasBeenPressed = Input.GetKey(keyState.keyCode_2);
-					if (keyHasBeenPressed && (int)keyState.keyCode_2 >= 330)
+					if (keyHasBeenPressed && keyState.keyCode_2 >= KeyCode.JoystickButton0)
 					{
 						commandHasBeenPressedWithAJoystick = true;
 					}

@@ -155,10 +155,9 @@ public class SceneManager : MessageSender {
 			}
 		}
 		for (int i = 0 ; i < m_spawnCallbacks.Count ; i++) {
-			int temp = i;
-			GameObject trigger = m_spawns[temp].m_trigger;
+			GameObject trigger = m_spawns[i].m_trigger;
 			if (trigger != null) {
-				trigger.GetComponent<Trigger>().unregisterForMessage(MessageType.triggerEnter, m_spawnCallbacks[temp]);
+				trigger.GetComponent<Trigger>().unregisterForMessage(MessageType.triggerEnter, m_spawnCallbacks[i]);
 			}
 		}
 	}

@@ -307,7 +307,7 @@ public class Tip : MonoBehaviour
 				
 				m_keysGameObject.Add(createKey(texture1,new Vector2(0,yValue),new Vector2(texture1.width * spaceBetweenKeys,texture1.height * spaceBetweenKeys)));
 				m_keysGameObject.Add(createKey(texture2,new Vector2(0,-yValue2),new Vector2(texture2.width * spaceBetweenKeys,texture2.height * spaceBetweenKeys)));
-				m_scale = new Vector3((texture1.width > texture2.width ? texture1.width + 4 : texture2.width + 4) / 32.0f,
+				m_scale = new Vector3((texture1.width > texture2.width ? texture1.width + 4 : texture2.width + 4) * spaceBetweenKeys,
 				               (texture1.height + texture2.height + 5) * spaceBetweenKeys,
 				               1);
 			}
@@ -505,11 +505,11 @@ public class Tip : MonoBehaviour
 		axisToUse = string.Empty;
 		if (!preferPad)
 		{
-			if(keyState.keyCode_1 != KeyCode.None && (int)keyState.keyCode_1 < 330)
+			if(keyState.keyCode_1 != KeyCode.None && keyState.keyCode_1 < KeyCode.JoystickButton0)
 			{
 				keyCodeToUse = keyState.keyCode_1;
 			}
-			else if(keyState.keyCode_2 != KeyCode.None && (int)keyState.keyCode_2 < 330)
+			else if(keyState.keyCode_2 != KeyCode.None && keyState.keyCode_2 < KeyCode.JoystickButton0)
 			{
 				keyCodeToUse = keyState.keyCode_2;
 			}
@@ -540,19 +540,19 @@ public class Tip : MonoBehaviour
 			{
 				axisToUse = keyState.axeName_2 + (keyState.direction_2>0 ? "+" : "-");
 			}
-			else if((int)keyState.keyCode_1 >= 330)
+			else if(keyState.keyCode_1 >= KeyCode.JoystickButton0)
 			{
 				keyCodeToUse = keyState.keyCode_1;
 			}
-			else if((int)keyState.keyCode_2 >= 330)
+			else if(keyState.keyCode_2 >= KeyCode.JoystickButton0)
 			{
 				keyCodeToUse = keyState.keyCode_2;
 			}
-			else if(keyState.keyCode_1 != KeyCode.None && (int)keyState.keyCode_1 < 330)
+			else if(keyState.keyCode_1 != KeyCode.None && keyState.keyCode_1 < KeyCode.JoystickButton0)
 			{
 				keyCodeToUse = keyState.keyCode_1;
 			}
-			else if(keyState.keyCode_2 != KeyCode.None && (int)keyState.keyCode_2 < 330)
+			else if(keyState.keyCode_2 != KeyCode.None && keyState.keyCode_2 < KeyCode.JoystickButton0)
 			{
 				keyCodeToUse = keyState.keyCode_2;
 			}

@@ -724,7 +724,7 @@ public class Menu : MonoBehaviour
 		MenuWindow window = new MenuWindow (600, 500, 40); /*MenuWindow - Permet de connaitre les tailles de menu/ de placer nos différents bouttons */
 		
 		GUI.BeginGroup (new Rect ((Screen.width - window.m_width) * 0.5f, (Screen.height - window.m_maxHeight) * 0.5f, window.m_width, window.m_maxHeight), GUI.skin.GetStyle ("menuBackground")); /*GUI.BeginGroup - Permet de tapper une première instruction qui permet d'ouvrir une fenètre */
-		window.newLine (window.m_maxHeight - 40);
+		window.newLine (window.m_maxHeight - window.m_lineHeight);
 		m_feedback = GUI.TextArea (window.getLineRect (), m_feedback);
 		window.newLine ();
 
