@@ -5,9 +5,9 @@ using Xunit;
 
 // Level pieces that engine scenes would hold: emitters and wave props, music and sounds, root doors, stomp blocks,
 // growing walls and line doors, placed in the running game and wired as the levels wire them.
-public class LevelPieceTestsA : GameTest
+public partial class LevelPieceTests : GameTest
 {
-	// Job 10: an emitter's waves, on its interval and on its fire message, at its offset; a prop switching its
+	// An emitter's waves, on its interval and on its fire message, at its offset; a prop switching its
 	// animation while waves touch it; a hint wave looping its age.
 	[Fact]
 	public void AnEmitterSendsWavesThatSwitchAPropAndAHintWaveLoops()
@@ -57,7 +57,7 @@ public class LevelPieceTestsA : GameTest
 		Assert.InRange(material.GetFloat("_currentAge"), 0.2f, 0.25f);
 	}
 
-	// Job 12: the music tracks play on the camera, fading in over 10 s; a music trigger fades them out when TicTac
+	// The music tracks play on the camera, fading in over 10 s; a music trigger fades them out when TicTac
 	// enters and in when he leaves; volumes follow the configuration.
 	[Fact]
 	public void MusicFadesInAndAMusicTriggerFadesItOutAndIn()
@@ -98,7 +98,7 @@ public class LevelPieceTestsA : GameTest
 		Assert.Equal(0.25f, track.volume);
 	}
 
-	// Job 12: sounds play when created (one-shots then go), after their delay, or on their messages, at the
+	// Sounds play when created (one-shots then go), after their delay, or on their messages, at the
 	// configured sound volume, and pause while the game is paused.
 	[Fact]
 	public void SoundsPlayOnAwakeAfterTheirDelayOrOnMessagesAndPauseWithTheGame()
@@ -139,7 +139,7 @@ public class LevelPieceTestsA : GameTest
 		Assert.False(birds.GetComponent<AudioSource>().isPlaying);
 	}
 
-	// Job 14: waves raise the switch's activation; past half it sends switchActivated and the door runs through
+	// Waves raise the switch's activation; past half it sends switchActivated and the door runs through
 	// its states, moving between its positions; TicTac under a closing door reopens it.
 	[Fact]
 	public void ASwitchHitByWavesOpensARootDoorThatTicTacKeepsOpen()
@@ -224,7 +224,7 @@ public class LevelPieceTestsA : GameTest
 		Assert.True(RunUntil(() => door.transform.position.y > 2.9f, 90));
 	}
 
-	// Job 15: a wave in the room and in the block's right detector sends it right until it meets the wall; it
+	// A wave in the room and in the block's right detector sends it right until it meets the wall; it
 	// removes the rock in its way, snaps to the half-unit grid, and kills TicTac once its recovery is over.
 	[Fact]
 	public void AStompBlockPushedByAWaveStopsAtTheWallAndKillsTicTacAfterItsRecovery()
@@ -275,7 +275,7 @@ public class LevelPieceTestsA : GameTest
 		Assert.Equal(new Vector3(4.5f, 0.5f, 0f), blockObject.transform.position);
 	}
 
-	// Job 16: rocks entering a growing wall make platforms at their height, clamped to the wall; a platform turns
+	// Rocks entering a growing wall make platforms at their height, clamped to the wall; a platform turns
 	// its collider and ledge on once shown, unless TicTac is inside it; TicTac stands on it until it goes.
 	[Fact]
 	public void RocksThrownAtAGrowingWallMakePlatformsTicTacCanStandOn()
@@ -327,7 +327,7 @@ public class LevelPieceTestsA : GameTest
 		Assert.True(RunUntil(() => TicTac.transform.position.y < 1f, 120));
 	}
 
-	// Job 17: a line door holds its "open" animation at the first frame until its message, then plays it.
+	// A line door holds its "open" animation at the first frame until its message, then plays it.
 	[Fact]
 	public void ALineDoorPlaysItsOpenAnimationOnlyOnceTicTacEntersItsTrigger()
 	{

@@ -4,7 +4,7 @@ using Xunit;
 
 // The player's jobs: the key and pad mapping, locomotion, ivy, ledges, rocks and the flipbook animation,
 // played through the keys, the axes and the mouse on the booted game.
-public class PlayTestsA : GameTest
+public partial class PlayTests : GameTest
 {
 	private static InputManager Inputs { get { return InputManager.getInstance(); } }
 

@@ -6,7 +6,7 @@ using Xunit;
 
 // Ambient motion, the ending butterfly, the render passes, localised and timed text, and the helpers no
 // script calls, each run in a small scene.
-public class LevelPieceTestsC : GameTest
+public partial class LevelPieceTests : GameTest
 {
 	private static Timer TimerPiece(string name, float duration, params MessageType[] messages)
 	{

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Waves, TicTac's sounds, emitter fragments, death and respawn, and the camera, played through the example's game.
-public class PlayTestsB : GameTest
+public partial class PlayTests : GameTest
 {
 	// The waves born in the coming frames, as offsets from TicTac in their birth frame (w = the birth time).
 	private static List<Vector4> Born(int frames)
@@ -38,8 +38,6 @@ public class PlayTestsB : GameTest
 
 	private static Transform Rig { get { return CameraManager.getInstance().transform; } }
 
-	private static Camera MainCamera { get { return CameraManager.getInstance().getCameraObject().camera; } }
-
 	private static void SetConfig(string name, float value)
 	{
 		GameData.getInstance().setCurrentFileAndGroupName("config.cfg", "game");
@@ -66,7 +64,6 @@ public class PlayTestsB : GameTest
 
 	private static Vector3 ViewOffset { get { return Rig.position - TicTac.transform.position; } }
 
-	// Job 8
 	[Fact]
 	public void AWaveTouchesOnlyWhileExpandingThenGoesAndDisablingClearsThemAll()
 	{
@@ -132,7 +129,6 @@ public class PlayTestsB : GameTest
 		Assert.False(waves.m_isActive);
 	}
 
-	// Job 9
 	[Fact]
 	public void TicTacTicsAndTacsUnlessSilentAndHisStepsAndJumpsMakeWaves()
 	{
@@ -181,7 +177,6 @@ public class PlayTestsB : GameTest
 		Assert.True(GameObject.Find("jumpDust(Clone)") != null);
 	}
 
-	// Job 9
 	[Fact]
 	public void SlidingClimbingIvyAndGrabbingALedgeMakeTheirWaves()
 	{
@@ -229,7 +224,6 @@ public class PlayTestsB : GameTest
 		Assert.Single(With(born, 0f, -0.225f));
 	}
 
-	// Job 11
 	[Fact]
 	public void FragmentsPickedUpGoIntoOrbitWhileSittingAndAreEmittedThenOneRegenerates()
 	{
@@ -283,7 +277,6 @@ public class PlayTestsB : GameTest
 		Assert.Equal(60f, Time.time - none, 1);
 	}
 
-	// Job 11
 	[Fact]
 	public void AtMostFiveFragmentsOrbitAndAPressBeyondCallsThemAllBack()
 	{
@@ -307,7 +300,6 @@ public class PlayTestsB : GameTest
 		Assert.Empty(Host.FindAll<WaveEmitter>());
 	}
 
-	// Job 13
 	[Fact]
 	public void AFallFromTooHighKillsAndTicTacRespawnsAsleepAtTheSpawnWithUnsavedFragmentsBack()
 	{
@@ -370,7 +362,6 @@ public class PlayTestsB : GameTest
 		Host.Release(KeyCode.D);
 	}
 
-	// Job 27
 	[Fact]
 	public void TheCameraFollowsTicTacAndWidensWhileHeSitsOrWhenForced()
 	{
@@ -414,7 +405,6 @@ public class PlayTestsB : GameTest
 		Assert.Equal(1f, camera.orthographicSize);
 	}
 
-	// Job 27
 	[Fact]
 	public void DraggingTheViewPansWithinItsLimitsUntilRecentred()
 	{
@@ -470,7 +460,6 @@ public class PlayTestsB : GameTest
 		Assert.True(ViewOffset.magnitude < 0.01f);
 	}
 
-	// Job 28
 	[Fact]
 	public void ACameraTargetTakesTheViewAndItsSizeWhileTicTacIsInItsZonePuzzlesOnlyWithTheHelpOn()
 	{
@@ -514,7 +503,6 @@ public class PlayTestsB : GameTest
 		Assert.True((Rig.position - new Vector3(-4f, 4f, 0f)).magnitude < 0.01f);
 	}
 
-	// Job 28
 	[Fact]
 	public void ACameraResetTriggerRecentresTheViewAsTicTacEnters()
 	{

@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// The pieces the first commit lacked or did not join: Trigger, TipTrigger, FXManager and the dead zone.
-public class BuildTests : GameTest
+// Triggers, control tips, the FX manager and the pad stick's dead zone, in the booted game.
+public class TriggerTipEffectAndPadTests : GameTest
 {
 	[Fact]
 	public void TicTacEnteringASpawnTriggerMakesItTheCurrentSpawn()

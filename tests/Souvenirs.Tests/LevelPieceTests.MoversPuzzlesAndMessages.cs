@@ -5,7 +5,7 @@ using static MessageType;
 
 // Level pieces: moving objects, spawners, souvenir puzzles and pictures, scripted sequences, timers and the
 // message plumbing, each placed in the running game as a level would hold it.
-public class LevelPieceTestsB : GameTest
+public partial class LevelPieceTests : GameTest
 {
 	// The messages a sender sends to the objects registered with it, in order.
 	private static List<MessageType> Heard(MessageSender sender, params MessageType[] types)
